@@ -4,7 +4,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using System.Windows.Input;

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using BelneLia.TorroRex.UI.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex.Context;
 using BelneLia.CommonShell.Principal;
 using BelneLia.Visualisation.CommonShell;

@@ -6,7 +6,7 @@ using BelneLia.Visualisation.Controls.Plot;
 using Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,7 @@ using BelneLia.TorroRex.UI.Views;
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.Visualisation.CommonShell.Infrastructure.Wpf;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows;
 

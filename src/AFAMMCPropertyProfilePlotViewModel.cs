@@ -15,7 +15,7 @@ namespace BelneLia.TorroRex.PlotScreen
     using BelneLia.Visualisation.Controls.Support;
     using BelneLia.TorroRex.UI.Infrastructure;
     using BelneLia.TorroRex.Infrastructure;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Practices.Composite.Events;
     using Microsoft.Practices.Composite.Presentation.Commands;
     using BelneLia.TorroRex.Utility;

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Json;
 using Infragistics.Windows.Editors;
 using BelneLia.TorroRex.Localization;
+using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
 {
@@ -142,7 +143,7 @@ namespace BelneLia.TorroRex.PlotScreen
             set { _ViewModel = value; }
         }
 
-        public override void InitializeScreen(Microsoft.Practices.Unity.IUnityContainer container, BelneLia.Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, ScreenState screenState)
+        public override void InitializeScreen(IUnityContainer container, BelneLia.Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
             base.InitializeScreen(container, screenSubjectOpaque, screenState);
 

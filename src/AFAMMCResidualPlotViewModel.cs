@@ -4,7 +4,7 @@ using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using System.Windows.Controls;
 using System.Windows;

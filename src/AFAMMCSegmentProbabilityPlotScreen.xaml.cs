@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex;
 using BelneLia.Visualisation.Controls.Plot.Wpf;
 using BelneLia.Visualisation.Controls.Support.Wpf;

@@ -6,7 +6,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.Visualisation.CommonShell.Infrastructure;
 using Infragistics.Windows.Ribbon;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
 {

@@ -1,6 +1,7 @@
 using Microsoft.Practices.Composite.Modularity;
 using BelneLia.TorroRex.UI.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using BelneLia.Visualisation.CommonShell;
 
 namespace BelneLia.TorroRex.PlotScreen

@@ -12,7 +12,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.Visualisation.Controls.Plot;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
 {

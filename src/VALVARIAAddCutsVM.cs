@@ -1,6 +1,7 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.UI.Infrastructure;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using BelneLia.TorroRex.UI.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.Visualisation.CommonShell;
 
 

@@ -13,7 +13,7 @@ using Infragistics.Controls.Editors;
 using Infragistics.Windows.Editors;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ namespace BelneLia.TorroRex.PlotScreen
 {
     using BelneLia.TorroRex.UI.Infrastructure;
     using BelneLia.Visualisation.CommonShell;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
 
     public class VALVARIACutPropertyPlotScreen : PlotScreenParentControl

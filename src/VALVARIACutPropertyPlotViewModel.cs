@@ -15,7 +15,7 @@ namespace BelneLia.TorroRex.PlotScreen
     using BelneLia.Visualisation.Controls.Plot;
     using Microsoft.Practices.Composite.Events;
     using Microsoft.Practices.Composite.Presentation.Commands;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     public class VALVARIACutPropertyPlotViewModel : VALVARIAPlotParentViewModel
     {

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using BelneLia.TorroRex.PlotScreen;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.Visualisation.CommonShell;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
 {

@@ -1,6 +1,6 @@
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.Visualisation.CommonShell;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows.Threading;
 
@@ -27,7 +27,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 _ViewModel = value;                
             }
         }
-        public override void InitializeScreen(Microsoft.Practices.Unity.IUnityContainer container, BelneLia.Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, ScreenState screenState)
+        public override void InitializeScreen(IUnityContainer container, BelneLia.Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
             base.InitializeScreen(container, screenSubjectOpaque, screenState);            
             // The subject's view model must be a cut viscosity view model, otherwise ViewModel

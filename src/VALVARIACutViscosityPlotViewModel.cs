@@ -11,7 +11,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.Visualisation.Controls.Plot;
 using BelneLia.TorroRex.Localization;
 using BelneLia.Visualisation.CommonShell;

@@ -1,6 +1,6 @@
 using System;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.Visualisation.CommonShell;

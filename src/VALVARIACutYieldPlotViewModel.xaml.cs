@@ -1,5 +1,5 @@
 using AAM.GridControls;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.Exceptions;
 using BelneLia.TorroRex.Infrastructure.Utility;

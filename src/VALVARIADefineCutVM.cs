@@ -16,7 +16,7 @@ namespace BelneLia.TorroRex.PlotScreen
     using BelneLia.TorroRex.GridControls.Bindings;
     using BelneLia.TorroRex.Localization;
     using BelneLia.TorroRex.Utility;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>The viewmodel behind the view-DefineCutCustomizing.</summary>
     public class VALVARIADefineCutVM : VALVARIABasicViewModel, INotifyPropertyChanged

@@ -4,7 +4,7 @@ using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using BelneLia.TorroRex.UI.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ComponentModel;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using System.Windows;

@@ -6,7 +6,7 @@ using BelneLia.TorroRex.Localization;
 using Microsoft.Practices.Composite.Events;
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.Visualisation.CommonShell.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex.Utility;
 using BelneLia.TorroRex.Infrastructure;
 

@@ -10,7 +10,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Threading;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.Visualisation.CommonShell;

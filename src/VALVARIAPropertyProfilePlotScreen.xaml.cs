@@ -7,7 +7,7 @@ namespace BelneLia.TorroRex.PlotScreen
     using BelneLia.Visualisation.CommonShell;
 
     using System.Windows.Threading;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Utility;
 

@@ -7,7 +7,7 @@ using Microsoft.Practices.Composite.Events;
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Utility;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex.UI;
 using BelneLia.Visualisation.Controls.Plot.Wpf.Common;
 
