@@ -1,4 +1,6 @@
-// Stand-in for the host's assay model (BelneLia.TorroRex.Infrastructure): values, units and cuts.
+// Stand-in for the host's assay model: value types, units, property values, cuts, predefined values.
+using System.Collections.Generic;
+
 namespace BelneLia.TorroRex.Infrastructure
 {
     public enum ValvariaValueType
@@ -20,6 +22,27 @@ namespace BelneLia.TorroRex.Infrastructure
     public interface IValvariaUnitValue
     {
         string Name { get; }
+
+        double ConvertToSI(double value);
+
+        double ConvertSIToThis(double value);
+    }
+
+    public interface IValvariaUnitDimension
+    {
+        IEnumerable<IValvariaUnitValue> Values { get; }
+
+        IValvariaUnitValue FindValue(string unitName);
+    }
+
+    public interface IValvariaUnitTable
+    {
+        IValvariaUnitDimension FindDimension(string dimensionName);
+    }
+
+    public interface IValvariaUnitSet
+    {
+        IValvariaUnitValue GetUnitValueForDimension(string dimensionName);
     }
 
     public interface IValvariaPropertyValue
@@ -37,6 +60,13 @@ namespace BelneLia.TorroRex.Infrastructure
         void SetValueInUnits(double value, IValvariaUnitValue unit);
     }
 
+    public interface IValvariaParameterValue : IValvariaPropertyValue
+    {
+        new double ValueSI { get; set; }
+
+        string StringValue { get; set; }
+    }
+
     public interface IValvariaCutDescription
     {
         string Name { get; set; }
@@ -44,5 +74,23 @@ namespace BelneLia.TorroRex.Infrastructure
         IValvariaPropertyValue LowerTemperature { get; }
 
         IValvariaPropertyValue UpperTemperature { get; }
+    }
+
+    public class ComponentPropertyValueAndUnit
+    {
+        public string Unit { get; set; }
+    }
+
+    public class VALVARIAPreDefineValue
+    {
+        public const double TOL = 1e-6;
+
+        public const double TenTimesTOL = 1e-5;
+
+        public const double IBP = -12345;
+
+        public const double FBP = 12345;
+
+        public const double FEMPTY = -99999;
     }
 }

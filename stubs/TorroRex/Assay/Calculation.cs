@@ -1,0 +1,121 @@
+// Stand-in for the host's assay calculations: IValvariaCalculateAssay, IValvariaPlotsForRecut, Overlaps and the recut mapping and result lists.
+using System.Collections.Generic;
+using System.Windows;
+using Unity;
+
+namespace BelneLia.TorroRex.Infrastructure
+{
+    public interface IValvariaCalculateAssay
+    {
+        void RetrieveMCCalcBoundariesForBubblePlot(IValvariaAssay assay, List<string> classes, string basis, double startT, double endT, int maxPointPeak, ref double xMin, ref double xMax, ref double yMin, ref double yMax);
+
+        void RetrieveMCExpDataBoundariesForBubblePlot(IValvariaAssay assay, List<string> classes, string basis, double startT, double endT, int maxPointPeak, ref double xMin, ref double xMax, ref double yMin, ref double yMax);
+
+        int[][] RetrieveMCExpDataForBubblePlot(IValvariaAssay assay, List<string> classes, string basis, double startT, double endT, int maxPointPeak, ref double maxC, bool normalization = false);
+
+        int[][] RetrieveMCCalcMassFracForBubblePlot(IValvariaAssay assay, List<string> classes, string basis, double startT, double endT, int maxPointPeak, double maxC, bool normalization = false);
+
+        List<Point> MCPlotMoleculeClass(IValvariaAssay assay, string className, IValvariaPropertyInstance xType, string yBasis, string yUnit, bool differential, bool wholeCrude, bool flag);
+
+        Dictionary<int, double> PlotSegmentProbability(IValvariaAssay assay, int molDistributionIndex);
+    }
+
+    public interface IValvariaPlotsForRecut
+    {
+        string GetOverlapUnit();
+
+        List<string> FindCutTemperatureRangeByTag(string cutTag);
+
+        bool IsSharpSeparation();
+
+        string GetCutTemperatureUnit();
+
+        List<string> GetAvailableCutTagList();
+
+        void UpdateCuttingResult(List<IValvariaAssay> assays);
+
+        void GetDistTemp(string assayName, string cutTagName, string feedName, out double[] disTemp, out double wtFlow);
+
+        void SetDistYield(string assayName, string prodName, double[] distYield, int numDist);
+    }
+
+    public class VALVARIACutMapItem
+    {
+        public string Tag { get; set; }
+
+        public string Unit { get; set; }
+
+        public string Description { get; set; }
+
+        public string IBP { get; set; }
+
+        public string FBP { get; set; }
+    }
+
+    public class VALVARIACutMap
+    {
+        public List<VALVARIACutMapItem> Items { get; } = new List<VALVARIACutMapItem>();
+    }
+
+    public class VALVARIATowerMapItem
+    {
+        public string TowerName { get; set; }
+    }
+
+    public class VALVARIATowerMap
+    {
+        public List<VALVARIATowerMapItem> Items { get; } = new List<VALVARIATowerMapItem>();
+    }
+
+    public class VALVARIAServiceMapping
+    {
+        public string BranchName { get; set; }
+
+        public bool IsSharpSeparation { get; set; }
+
+        public VALVARIACutMap CutMap { get; } = new VALVARIACutMap();
+
+        public VALVARIATowerMap TowerMap { get; } = new VALVARIATowerMap();
+    }
+
+    public class VALVARIARecuttingResult
+    {
+        public string PropTag { get; set; }
+
+        public string PropName { get; set; }
+    }
+
+    public class VALVARIARecuttingResultList
+    {
+        public List<VALVARIARecuttingResult> Results { get; } = new List<VALVARIARecuttingResult>();
+    }
+
+    public class Overlaps
+    {
+        public Overlaps(IUnityContainer container, string branchName)
+        {
+        }
+
+        public VALVARIAServiceMapping Mapping { get; set; }
+
+        public List<string> AllCutTagList { get; set; }
+
+        public List<string> MappedPropertyTags { get; set; }
+
+        public Dictionary<string, string> PropInfo { get; set; }
+
+        public void ShortCutDistillationForAMInWorkThreadFromOOMF_MultiTower(List<IValvariaAssay> assays)
+        {
+        }
+
+        public void GetDistTemp(string assayName, string cutTagName, out double[] disTemp, out double wtFlow)
+        {
+            disTemp = new double[0];
+            wtFlow = 0;
+        }
+
+        public void SetDistYield(string assayName, string prodName, double[] distYield, int numDist)
+        {
+        }
+    }
+}
