@@ -571,7 +571,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 // Returns the first checked row's displayed text with the current CutUnit, or null
                 // when nothing is checked. The bounds may be the IBP/FBP labels rather than
                 // numbers.
-                var checkedRecords = from record in this.RawData.DataRecords where bool.TryParse(record.DataColumns[0].ToString(), out check) && check != false select record;
+                var checkedRecords = from row in this.RawData.DataRecords where bool.TryParse(row.DataColumns[0].ToString(), out check) && check != false select row;
                 if (checkedRecords.Count() == 0)
                 {
                     return null;
