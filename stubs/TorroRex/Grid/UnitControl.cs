@@ -12,6 +12,7 @@ using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
+using Unity;
 
 namespace BelneLia.TorroRex.Utility
 {
@@ -31,23 +32,19 @@ namespace BelneLia.TorroRex.Utility
 
     public static class VALVARIAPropertyFilter
     {
+        // The host's property list, as the host registers it in the global container: group name to property names. The
+        // stand-in shows every property for every source.
         public static Dictionary<string, List<string>> GetCorrectProperties(VALVARIAPropertyDisplaySource source)
         {
-            var viscosities = new List<string> { "KinematicViscosity", "DynamicViscosity" };
-            var yields = new List<string> { "CutYieldByWt", "CutYieldByVol" };
             var result = new Dictionary<string, List<string>>();
-            switch (source)
+            IUnityContainer container = VALVARIAGlobalObjectAccessor.Instance.UnityContainer;
+            if (container == null || !container.IsRegistered<IValvariaPropertyList>())
             {
-                case VALVARIAPropertyDisplaySource.Unknown:
-                    result.Add("Physical & Transport", viscosities);
-                    break;
-                case VALVARIAPropertyDisplaySource.Plot:
-                    result.Add("Yields", yields);
-                    break;
-                default:
-                    result.Add("Physical & Transport", new List<string> { "StdLiquidDensity" }.Concat(viscosities).ToList());
-                    result.Add("Yields", yields);
-                    break;
+                return result;
+            }
+            foreach (IValvariaPropertyGroup group in container.Resolve<IValvariaPropertyList>().GroupList.Groups)
+            {
+                result[group.Name] = group.Properties.Select(p => p.Name).ToList();
             }
 
             return result;
