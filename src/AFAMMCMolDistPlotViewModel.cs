@@ -984,9 +984,9 @@ namespace BelneLia.TorroRex.PlotScreen
                         }
                     }
                     bool isMCNodeMode;
-                    if (!Boolean.TryParse(helper.GetAttributesValue(xe, "Value"), out isMCNodeMode))
+                    if (!Boolean.TryParse(helper.GetAttributesValue(helper.GetSubNodeByName(xe, "IsMCNodeMode"), "Value"), out isMCNodeMode))
                     {
-                        isMCNodeMode = false;
+                        isMCNodeMode = true;
                     }
 
                     var selectedMcSegments = new List<MCSegmentObject>();
@@ -1005,7 +1005,9 @@ namespace BelneLia.TorroRex.PlotScreen
                     }
 
                     this.InitGraphParameters.AssayUuidList = guidList;
-                    this.InitGraphParameters.IsMCNodeMode = isMCNodeMode;
+                    // InitGraph sets IsMCNodeMode false when created from an MC result node, so the
+                    // saved mode is inverted back into InitPlotGraph's isCreatedFromMCResultNode.
+                    this.InitGraphParameters.IsMCNodeMode = !isMCNodeMode;
                     this.InitGraphParameters.selectedMcSegments = selectedMcSegments;
                 }
             }

@@ -173,7 +173,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 get
                 {
-                    return "Class";
+                    return VALVARIAPlotResource.McSource_Class;
                 }
             }
 
@@ -181,7 +181,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 get
                 {
-                    return "Whole Crude";
+                    return VALVARIAPlotResource.McSource_WholeCrude;
                 }
             }
 
@@ -193,21 +193,21 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 get
                 {
-                    return "Carbon Number";
+                    return VALVARIAPlotResource.McXType_CarbonNumber;
                 }
             }
             public static string NormalBoilingPoint
             {
                 get
                 {
-                    return "Normal Boiling Point";
+                    return VALVARIAPlotResource.McXType_NormalBoilingPoint;
                 }
             }
             public static string StandardLiquidDensity
             {
                 get
                 {
-                    return "Standard Liquid Density";
+                    return VALVARIAPlotResource.McXType_StandardLiquidDensity;
                 }
             }
 
@@ -223,14 +223,14 @@ namespace BelneLia.TorroRex.PlotScreen
                 {
                     get
                     {
-                        return "Differential";
+                        return VALVARIAPlotResource.McYFormat_Differential;
                     }
                 }
                 public static string Integral
                 {
                     get
                     {
-                        return "Integral";
+                        return VALVARIAPlotResource.McYFormat_Integral;
                     }
                 }
             }
@@ -685,6 +685,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
         private void CreateMCClassDistributionDataSeries()
         {
+            MolDistDataPoints.Clear();
 
             MolDistDataPoints.Add("Paraffins [HC]", plotgraph.NewDataSeries());
             MolDistDataPoints.Add("Naphthenes [HC]", plotgraph.NewDataSeries());
@@ -925,9 +926,9 @@ namespace BelneLia.TorroRex.PlotScreen
                     plotgraph.Title = string.Format(VALVARIAPlotResource.PlotGraphTitleMoleculeDistributionOf, this.CurrentAssay.Name);
                 }
 
-                // This Add throws on duplicate keys. A second InitGraph on the same instance, for
-                // example through InitPlotGraph after a gravity change, fails here when the
-                // dictionary still holds the earlier keys, and the empty catch hides the failure.
+                // Old series are removed before new ones are built, so a second InitGraph (for
+                // example after a gravity change) rebuilds the plot instead of adding duplicates.
+                plotgraph.DataSeriesCollection.Clear();
                 this.CreateMCClassDistributionDataSeries();
 
                 // Formatting creates a checked PNAClass entry for every class not already listed.
@@ -1014,8 +1015,7 @@ namespace BelneLia.TorroRex.PlotScreen
                         }
                     case VALVARIAAssayChangedType.GravityChanged:
                         {
-                            // Rebuilding calls InitGraph again. See the duplicate-key note at
-                            // CreateMCClassDistributionDataSeries.
+                            // Rebuilding calls InitGraph again, which recreates all class series.
                             InitPlotGraph();
                             IsDirty = true;
                             break;
@@ -1207,19 +1207,11 @@ namespace BelneLia.TorroRex.PlotScreen
 
                     XmlNode IsMCNodeModeNode = valvariaXmlDataHelper.GetSubNodeByName(xmlElement, "IsMCNodeMode");
                     bool IsMCNodeMode;
-                    // The attribute is read from the root "Plot" element, not from the
-                    // "IsMCNodeMode" node found just above, and the "Plot" element written by SID
-                    // carries only "Type". So the parse normally fails and the restored mode is
-                    // true. When it does parse, the value is inverted before it is stored.
-                    if (!bool.TryParse(valvariaXmlDataHelper.GetAttributesValue(xmlElement, "Value"), out IsMCNodeMode))
+                    // The mode is read from the "IsMCNodeMode" node that SID writes; when it is
+                    // missing or unparsable the screen restores in MC node mode.
+                    if (!bool.TryParse(valvariaXmlDataHelper.GetAttributesValue(IsMCNodeModeNode, "Value"), out IsMCNodeMode))
                     {
                         IsMCNodeMode = true;
-                    }
-                    else
-                    {
-                        // A parsed "True" becomes false and "False" becomes true. InitPlotGraph
-                        // passes this value to InitGraph as isCreatedFromMCResultNode.
-                        IsMCNodeMode = !IsMCNodeMode;
                     }
 
                     List<MCSegmentObject> selectedMcSegments = new List<MCSegmentObject>();

@@ -1176,10 +1176,9 @@ namespace BelneLia.TorroRex.PlotScreen
                 {
                     small = VALVARIAPreDefineValue.TenTimesTOL * 100;
                 }
-                // X limits are scaled by 1.1 for margin; for example a range of 100 to 400 becomes
-                // 110 to 440, so with positive temperatures the lower limit moves up rather than
-                // down.
-                this.xmin = VALVARIAPlotAxisScaleViewModel.FormatDouble(axis1.DataRange.Minimum.Value * 1.1 - small);
+                // X limits get a 10% margin; for example a range of 100 to 400 becomes 90 to 440,
+                // so the lower limit always moves down and no data is cut off.
+                this.xmin = VALVARIAPlotAxisScaleViewModel.FormatDouble(axis1.DataRange.Minimum.Value - Math.Abs(axis1.DataRange.Minimum.Value * 0.1) - small);
                 this.xmax = VALVARIAPlotAxisScaleViewModel.FormatDouble(axis1.DataRange.Maximum.Value * 1.1 + small);
             }
 

@@ -430,9 +430,8 @@ namespace BelneLia.TorroRex.PlotScreen
             }
             base.VALVARIAAssayChangeEventHandler(args);
 
-            // CurrentAssay is already known to be non-null at this point, so the switch runs for
-            // every assay change event that reaches this screen, whatever AssaysID contains.
-            if (this.CurrentAssay != null || (args.AssaysID != null && args.AssaysID.Contains(this.CurrentAssay.uuid)))
+            // Only events that name this screen's assay are handled.
+            if (this.CurrentAssay != null && (args.AssaysID != null && args.AssaysID.Contains(this.CurrentAssay.uuid)))
             {
                 switch (args.ChangedType)
                 {
@@ -789,7 +788,7 @@ namespace BelneLia.TorroRex.PlotScreen
                         base.InitPlotGraph();
                         if (resultobj.Result != null && resultobj.Result is List<MCSegmentObject> && (resultobj.Result as List<MCSegmentObject>).Count > 0)
                         {
-                            this.InitGraph(this.InitGraphParameters.AssayUuidList, this.InitGraphParameters.selectedMcSegments[0]);
+                            this.InitGraph(this.InitGraphParameters.AssayUuidList, (resultobj.Result as List<MCSegmentObject>)[0]);
                         }
                         else
                         {

@@ -236,12 +236,11 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 if (GeneralPNAPropertyList.Contains(Prop) && GeneralPNAPropertyList.Last() != Prop)
                 {
-                    // The loop reads idx + 1 and stops before Count - 1, so the entry right after
-                    // Prop is never tested. From "Aromatics" it checks only "Paraffins"; from
-                    // "Naphthenes" the loop does not run and the result is null.
-                    for (int idx = GeneralPNAPropertyList.IndexOf(Prop) + 1; idx < GeneralPNAPropertyList.Count - 1; idx++)
+                    // Every entry after Prop is tested in order: from "Aromatics" it checks
+                    // "Naphthenes", then "Paraffins".
+                    for (int idx = GeneralPNAPropertyList.IndexOf(Prop) + 1; idx < GeneralPNAPropertyList.Count; idx++)
                     {
-                        var lower = GeneralPNAPropertyList[idx + 1];
+                        var lower = GeneralPNAPropertyList[idx];
                         var item = classes.FirstOrDefault(c => c.Name == lower);
                         if (item != null && item.IsChecked)
                         {
@@ -255,9 +254,9 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 if (SubClassPNAPropList.Contains(Prop) && SubClassPNAPropList.Last() != Prop)
                 {
-                    for (int idx = SubClassPNAPropList.IndexOf(Prop) + 1; idx < SubClassPNAPropList.Count - 1; idx++)
+                    for (int idx = SubClassPNAPropList.IndexOf(Prop) + 1; idx < SubClassPNAPropList.Count; idx++)
                     {
-                        var lower = SubClassPNAPropList[idx + 1];
+                        var lower = SubClassPNAPropList[idx];
                         var item = classes.FirstOrDefault(c => c.Name == lower);
                         if (item != null && item.IsChecked)
                         {

@@ -15,9 +15,8 @@ namespace BelneLia.TorroRex.PlotScreen {
 
         private static string CurrentDecimalSymbol {
             get {
-                // The currency separator is used, not the number separator, so it is only correct
-                // where the two match.
-                return NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
+                // The number separator, the one double.Parse uses.
+                return NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
             }
         }
 

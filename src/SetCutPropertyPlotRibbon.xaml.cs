@@ -10,6 +10,13 @@ namespace BelneLia.TorroRex.PlotScreen
     
     public partial class SetCutPropertyPlotRibbon : XamRibbon
     {
+        public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(VALVARIACutPropertyPlotViewModel), typeof(SetCutPropertyPlotRibbon), new UIPropertyMetadata(null));
+        public VALVARIACutPropertyPlotViewModel ViewModel
+        {
+            get { return (VALVARIACutPropertyPlotViewModel)GetValue(ViewModelProperty); }
+            set { SetValue(ViewModelProperty, value); }
+        }
+
         /// <summary>
         /// Makes the Format tab selected each time it becomes visible.
         /// </summary>

@@ -12,6 +12,13 @@ namespace BelneLia.TorroRex.PlotScreen
     /// </summary>
     public partial class SetCutQualityPlotRibbon : XamRibbon
     {
+        public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(VALVARIACutQualityPlotViewModel), typeof(SetCutQualityPlotRibbon), new UIPropertyMetadata(null));
+        public VALVARIACutQualityPlotViewModel ViewModel
+        {
+            get { return (VALVARIACutQualityPlotViewModel)GetValue(ViewModelProperty); }
+            set { SetValue(ViewModelProperty, value); }
+        }
+
         public SetCutQualityPlotRibbon()
         {
             InitializeComponent();

@@ -289,8 +289,6 @@ namespace BelneLia.TorroRex.PlotScreen {
             plotgraph.AnnotationCollection.Clear();
             PlotRefresh();
             if (GraphArea == null) return;
-            double height = GraphArea.Height;
-            double width = GraphArea.Width;
             IGraphAxis axisX = plotgraph.Axes.GetAxis(PlotAxisID.X1);
             axisX.Title = VALVARIAPlotResource.XAxis_Title_CarbonNumber;
             IGraphAxis axisY = plotgraph.Axes.GetAxis(PlotAxisID.Y1);
@@ -317,6 +315,8 @@ namespace BelneLia.TorroRex.PlotScreen {
             // Each assay takes two passes. The first gathers the carbon-number and DBE bounds to
             // size the bubbles. The second creates the series.
             foreach (IValvariaAssay assay in list) {
+                double height = GraphArea.Height;
+                double width = GraphArea.Width;
                 // First to loop to get maxCarbonNumber, minCarbonNumber, maxDBE, minDBE, based on "wt"opt
                 double xMin = 100, xMax = 0;
                 double yMin = 100, yMax = 0;

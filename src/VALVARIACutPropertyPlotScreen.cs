@@ -55,7 +55,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 // The result is discarded; the call only needs to succeed.
                 UnityContainer.Resolve<IValvariaDocument>();
-                Ribbon = new SetCutPropertyPlotRibbon();
+                Ribbon = new SetCutPropertyPlotRibbon() { ViewModel = ViewModel };
                 ContextualRibbons.Clear();
                 ContextualRibbons.Add(Ribbon);
             }), DispatcherPriorityOfContextRibbonSetup);

@@ -46,7 +46,7 @@ namespace BelneLia.TorroRex.PlotScreen
             Dispatcher.BeginInvoke(new Action(()=>
             {
                 base.UnityContainer.Resolve<IValvariaDocument>();
-                this.Ribbon = new SetCutQualityPlotRibbon();
+                this.Ribbon = new SetCutQualityPlotRibbon() { ViewModel = this.ViewModel };
                 // Clearing first keeps only this screen's ribbon tab when the setup runs more than
                 // once.
                 this.ContextualRibbons.Clear();

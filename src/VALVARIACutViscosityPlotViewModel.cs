@@ -523,7 +523,7 @@ namespace BelneLia.TorroRex.PlotScreen
             IValvariaUnitTable unitTable = Container.Resolve<IValvariaUnitTable>();
             IValvariaCase caseobj = Container.Resolve<IValvariaDocument>().GetCurrentCase();
 
-            string storeunit = TemperatureRange.Unit;
+            string storeunit = caseobj.CurrentUnits.GetUnitValueForDimension("Temperature").Name;
 
             IValvariaUnitValue toUnitValue = unitTable.FindDimension("Temperature").FindValue(storeunit);
 
@@ -537,7 +537,7 @@ namespace BelneLia.TorroRex.PlotScreen
                     IValvariaUnitValue fromunitvalue = instance.UnitDimension.FindValue(ViscosityUnit);
 
                     // The temperature comes from the instance parameter set in RecutAssay, read
-                    // back in the temperature range's unit.
+                    // back in the case's current temperature unit, the unit of the X axis.
                     double tmpA = instance.Parameter.GetValueInUnits(toUnitValue);
 
                     if (kvp.Value != null && kvp.Value.VType != ValvariaValueType.NotAvailable)
@@ -590,7 +590,7 @@ namespace BelneLia.TorroRex.PlotScreen
             }
             else
             {
-                startValueTemp = assay.InitialBoilingPoint.GetValueInUnits(defaultunit);
+                startValueTemp = assay.InitialBoilingPoint.GetValueInUnits(storeunit);
             }
             if (!string.Equals("fbp", TemperatureRange.Max.ToString().ToLowerInvariant()))
             {
@@ -598,7 +598,7 @@ namespace BelneLia.TorroRex.PlotScreen
             }
             else
             {
-                endValueTemp = assay.FinalBoilingPoint.GetValueInUnits(defaultunit);
+                endValueTemp = assay.FinalBoilingPoint.GetValueInUnits(storeunit);
             }
 
             // Both ends are converted from the range's unit to the case's current temperature unit
@@ -621,8 +621,8 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 IValvariaPropertyInstance instance = recutTable.Properties.CreatePropertyInstance(Viscosity);
                 // Each instance's parameter is the temperature at which the recut evaluates the
-                // viscosity. It is set in the range's own unit.
-                instance.Parameter.SetValueInUnits(tmp, storeunit);
+                // viscosity. It is set in the case's current unit, the unit tmp is in.
+                instance.Parameter.SetValueInUnits(tmp, defaultunit);
             }
             // ReCut fills recutTable with values for each cut and instance.
             // FillCurveDataForProperty reads them back through ValuesForCut.

@@ -1716,12 +1716,12 @@ namespace BelneLia.TorroRex.PlotScreen
                                 string propertyName = attribute.Name;
                                 string propertyValue = attribute.Value;
 
-                                // ParaValue is read as the first eight ASCII bytes of the text
-                                // reinterpreted as a double. A shorter value throws.
+                                // ParaValue is normalised through double when it holds a number;
+                                // any other text is kept as it is.
                                 if (string.Equals("ParaValue", propertyName))
                                 {
-                                    double valueVal = BitConverter.ToDouble(System.Text.Encoding.ASCII.GetBytes(propertyValue), 0);
-                                    propertyValue = valueVal.ToString();
+                                    double valueVal;
+                                    if (double.TryParse(propertyValue, out valueVal)) propertyValue = valueVal.ToString();
                                 }
                                 // Each attribute name must match a public field of PlotProperty.
                                 // GetField returns null for any other name, and SetValue then

@@ -645,9 +645,9 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         /// <summary>
-        /// Reads the currency decimal separator of the current culture.
+        /// Reads the number decimal separator of the current culture, the one double.Parse uses.
         /// </summary>
-        string CurrentDecimalSymbol { get { return System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator; } }
+        string CurrentDecimalSymbol { get { return System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator; } }
 
         /// <summary>
         /// Every '.' and ',' becomes the culture's separator, group separators included. Under a
@@ -1508,9 +1508,9 @@ namespace BelneLia.TorroRex.PlotScreen
                         {
                             try
                             {
-                                // A value in C is taken as already being in SI and is not
-                                // converted.
-                                Double d = unitselected.Name == "C" ? val : unitselected.ConvertToSI(val);
+                                // Converted through SI like the other temperature conversions,
+                                // C included.
+                                Double d = unitselected.ConvertToSI(val);
                                 val1 = unit.ConvertSIToThis(d).ToString();
                             }
                             catch
@@ -1528,7 +1528,7 @@ namespace BelneLia.TorroRex.PlotScreen
                         {
                             try
                             {
-                                Double d = unitselected.Name=="C"?val: unitselected.ConvertToSI(val);
+                                Double d = unitselected.ConvertToSI(val);
                                 val2 = unit.ConvertSIToThis(d).ToString();
                             }
                             catch

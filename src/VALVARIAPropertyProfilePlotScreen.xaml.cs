@@ -102,8 +102,7 @@ namespace BelneLia.TorroRex.PlotScreen
             Dispatcher.BeginInvoke(DispatcherPriorityOfContextRibbonSetup, new System.Action(() =>
             {
                 IValvariaDocument mainwnd = UnityContainer.Resolve<IValvariaDocument>();
-                Ribbon = new SetPropertyProfilePlotRibbon();
-                Ribbon.ViewModel = ViewModel;
+                Ribbon = new SetPropertyProfilePlotRibbon { ViewModel = ViewModel };
 
                 // Clearing first leaves this screen's ribbon as the only contextual ribbon, even
                 // when setup runs more than once.
