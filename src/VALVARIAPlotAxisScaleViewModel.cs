@@ -75,22 +75,19 @@ namespace BelneLia.TorroRex.PlotScreen
             }
 
             double returnNum = 0;
-            if (double.TryParse(num.ToString("#.##"), out returnNum))
+            if (double.TryParse(num.ToString("#.##"), out returnNum) && returnNum != 0)
             {
-                if (returnNum != 0)
+                return returnNum;
+            }
+
+            // A value under 0.005 writes "#.##" as empty text, so it is tried with 3 to 16
+            // decimal places: GetFormatString(int) yields "#.###" up to "#.################".
+            for (var i = 3; i < 17; i++)
+            {
+                var format1 = GetFormatString(i);
+                if (double.TryParse(num.ToString(format1), out returnNum) && returnNum != 0)
                 {
                     return returnNum;
-                }
-
-                // GetFormatString(int) with i from 3 to 16 yields "#.###" up to
-                // "#.################", i.e. 3 to 16 decimal places.
-                for (var i = 3; i < 17; i++)
-                {
-                    var format1 = GetFormatString(i);
-                    if (double.TryParse(num.ToString(format1), out returnNum) && returnNum != 0)
-                    {
-                        return returnNum;
-                    }
                 }
             }
 
