@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
-using System.Windows.Media;
 using System.Xml;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
@@ -11,7 +9,6 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.Controls.Plot;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Composite.Presentation.Commands;
 using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
@@ -21,7 +18,7 @@ namespace BelneLia.TorroRex.PlotScreen
     /// the temperature at which each percentage of the cut has distilled, by the chosen
     /// distillation type and basis, with the cut's measured distillation points as input data.
     /// </summary>
-    public class VALVARIACutDistillationPlotViewModel : VALVARIAPlotParentViewModel
+    public class VALVARIACutDistillationPlotViewModel : VALVARIAAssayPlotViewModel
     {
         private readonly string VolDistillationProperty = "Distillation Vol @ X Pct";
         private readonly string MassDistillationProperty = "Distillation Mass @ X Pct";
@@ -38,13 +35,6 @@ namespace BelneLia.TorroRex.PlotScreen
         private List<string> _BasisStrList = PlotPredefinedValues.ClonePredefinedBasisList();
         private string _SelectedBasisItem = VALVARIAPlotResource.BasisStrList_Volume;
         private bool _IsFlipCoordinates = false;
-        private bool _ShowInputData = true;
-        private bool _ShowCurve = true;
-
-        /// <summary>
-        /// Changes of the ribbon settings redraw only once the first draw has happened.
-        /// </summary>
-        private bool isInitialized = false;
 
         #region Construction
         public VALVARIACutDistillationPlotViewModel(IUnityContainer container, IEventAggregator eventAggregator)
@@ -52,28 +42,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             Type = "VALVARIACutDistillationPlotViewModel";
             plottype = PlotType.CutDistillationPlot;
-            InitBasicGraph();
-        }
-
-        private void InitBasicGraph()
-        {
-            Graph graph = plotgraph;
-            graph.Title = VALVARIAPlotResource.CutDistillationFullName;
-            graph.AxesStyle = PlotAxesStyle.Embedded;
-            foreach (IGraphAxis axis in new[] { graph.Axes.GetAxis(PlotAxisID.Bottom), graph.Axes.GetAxis(PlotAxisID.Left) })
-            {
-                axis.Title = string.Empty;
-                axis.AxisAnnotator = new LinearAxisAnnotator();
-                axis.SetVisualElementVisibility(PlotAxisVisualElements.Edge, true);
-                axis.SetVisualElementVisibility(PlotAxisVisualElements.MinorGridLines, true);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Edge, PlotPredefinedValues.ColorEdge);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Labels, PlotPredefinedValues.ColorLabels);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MajorGridLines, PlotPredefinedValues.ColorMajorGridLines);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MajorTicks, PlotPredefinedValues.ColorMajorTicks);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MinorGridLines, PlotPredefinedValues.ColorMinorGridLines);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MinorTicks, PlotPredefinedValues.ColorMinorTicks);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Title, PlotPredefinedValues.ColorTitle);
-            }
+            InitBasicGraph(VALVARIAPlotResource.CutDistillationFullName);
         }
         #endregion
 
@@ -140,33 +109,6 @@ namespace BelneLia.TorroRex.PlotScreen
             }
         }
 
-        public bool IsShowInputEnable
-        {
-            get { return IsAllowInputDataForAssays(SelectedAssays); }
-        }
-
-        public bool ShowInputData
-        {
-            get { return _ShowInputData; }
-            set
-            {
-                _ShowInputData = value;
-                OnPropertyChanged("ShowInputData");
-                UpdateShowPlotDataseries();
-            }
-        }
-
-        public bool ShowCurve
-        {
-            get { return _ShowCurve; }
-            set
-            {
-                _ShowCurve = value;
-                OnPropertyChanged("ShowCurve");
-                UpdateShowPlotDataseries();
-            }
-        }
-
         private bool IsByWt
         {
             get { return string.Equals(SelectedBasisItem, VALVARIAPlotResource.BasisStrList_Weight); }
@@ -180,15 +122,12 @@ namespace BelneLia.TorroRex.PlotScreen
 
         #region Drawing
         /// <summary>
-        /// Resolves the assays of the current case and adopts the distillation property and
-        /// method of the first passed property, when it is one.
+        /// Adopts the distillation property and method of the first passed property, when it is
+        /// one.
         /// </summary>
-        public void InitGraph(List<Guid> AssayUuidList, List<PlotProperty> Proplist)
+        protected override void ApplyPassedProperties(List<PlotProperty> Proplist)
         {
-            var caseobj = Container.Resolve<IValvariaDocument>().GetCurrentCase();
-            SelectedAssays = (AssayUuidList ?? new List<Guid>()).Select(id => caseobj.Assays.FirstOrDefault(a => a.uuid == id)).Where(a => a != null).ToList();
-
-            PlotProperty prop = (Proplist ?? new List<PlotProperty>()).FirstOrDefault(p => p.Property == VolDistillationProperty || p.Property == MassDistillationProperty);
+            PlotProperty prop = Proplist.FirstOrDefault(p => p.Property == VolDistillationProperty || p.Property == MassDistillationProperty);
             if (prop != null)
             {
                 _SelectedBasisItem = prop.Property == MassDistillationProperty ? VALVARIAPlotResource.BasisStrList_Weight : VALVARIAPlotResource.BasisStrList_Volume;
@@ -197,70 +136,33 @@ namespace BelneLia.TorroRex.PlotScreen
                     _DistillationType = prop.Method;
                 }
             }
-            isInitialized = true;
-            Redraw();
-        }
-
-        public override void InitPlotGraph()
-        {
-            base.InitPlotGraph();
-            InitGraph(InitGraphParameters.AssayUuidList, InitGraphParameters.Proplist);
-            IsAxisXTitleVisible = true;
-            IsAxisYTitleVisible = true;
-            IsGraphTitleVisible = true;
-        }
-
-        public override void UpdateSelectedAssays(List<IValvariaAssay> assays)
-        {
-            base.UpdateSelectedAssays(assays);
-            SelectedAssays = assays;
-            Redraw();
         }
 
         /// <summary>
         /// Rebuilds every series: one curve and one input series per assay and cut.
         /// </summary>
-        private void Redraw()
+        protected override void DrawSeries()
         {
-            if (!isInitialized)
+            foreach (IValvariaAssay assay in SelectedAssays)
             {
-                return;
-            }
-            Cursor previousCursor = Mouse.OverrideCursor;
-            Mouse.OverrideCursor = Cursors.Wait;
-            try
-            {
-                DataSeriesCollection.Clear();
-                PurifyCurrentColorDict(SelectedAssays);
-                foreach (IValvariaAssay assay in SelectedAssays)
+                foreach (PlotCut cut in _CutsList)
                 {
-                    foreach (PlotCut cut in _CutsList)
+                    string para = CompositeCutString(cut);
+                    string label = assay.Name + "-" + compositeDataSeriesLable(cut);
+                    AddPoints(NewSeries(assay, DataSeriesType.curve, para, label), GetCurvePoints(assay, cut));
+                    if (IsAssayInputDataVisible(assay))
                     {
-                        string para = CompositeCutString(cut);
-                        string label = assay.Name + "-" + compositeDataSeriesLable(cut);
-                        AddPoints(NewSeries(assay, DataSeriesType.curve, para, label), GetCurvePoints(assay, cut));
-                        if (IsAssayInputDataVisible(assay))
-                        {
-                            AddPoints(NewSeries(assay, DataSeriesType.input, para, label + " " + VALVARIAPlotResource.Text_MCPropertyPlot_InputDataString), GetInputPoints(assay, cut));
-                        }
+                        AddPoints(NewSeries(assay, DataSeriesType.input, para, label + " " + VALVARIAPlotResource.Text_MCPropertyPlot_InputDataString), GetInputPoints(assay, cut));
                     }
                 }
-                SetAxisTitle();
-                UpdateShowPlotDataseries();
-                (AddTextCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
-                (EditLegendCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
             }
-            catch (Exception) { }
-            finally
-            {
-                Mouse.OverrideCursor = previousCursor;
-            }
+            SetAxisTitle();
         }
 
         /// <summary>
         /// Points are (percent distilled, temperature in the case unit), swapped when flipped.
         /// </summary>
-        private void AddPoints(IDataSeries ds, List<Point> points)
+        protected override void AddPoints(IDataSeries ds, List<Point> points)
         {
             IPlotDataStore store = ds.DataSource as IPlotDataStore;
             foreach (Point p in points.OrderBy(p => p.X))
@@ -276,30 +178,6 @@ namespace BelneLia.TorroRex.PlotScreen
             }
         }
 
-        private IDataSeries NewSeries(IValvariaAssay assay, DataSeriesType dst, string para, string label)
-        {
-            IDataSeries ds = plotgraph.NewDataSeries();
-            // Input points take the colour of their curve the first time they are drawn.
-            if (dst == DataSeriesType.input && !IsExistColor4Type(assay.uuid, dst, para))
-            {
-                UpdateColor4DataSeries(assay.uuid, dst, GetProperColor4DataSeries(assay.uuid, DataSeriesType.curve, para), para);
-            }
-            Color color = GetProperColor4DataSeries(assay.uuid, dst, para);
-            ds.Label = label;
-            ds.LineColour = color;
-            ds.SymbolColour = color;
-            ds.FillBrush = new SolidColorBrush(color);
-            ds.LineStyle = dst == DataSeriesType.input ? LineStyle.None : LineStyle.Solid;
-            ds.SymbolStyle = dst == DataSeriesType.input ? SymbolStyle.Circle : SymbolStyle.None;
-            (ds.DataSource as IPlotDataStore).DataSourceType = PlotDataSourceType.NumericData;
-            ds.Tag = new SeriesTagObject() { assay = assay, colorparam = new ParamForColorsAutoAssigned() { uuid = assay.uuid, dst = dst, para = para } };
-            if (dst == DataSeriesType.curve)
-            {
-                SetCurveDisplayType(ds, CurveDisplayTypeSelectedIndex);
-            }
-            return ds;
-        }
-
         /// <summary>
         /// The engine's temperature at each yield point of the cut.
         /// </summary>
@@ -307,7 +185,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             var points = new List<Point>();
             IValvariaUnitTable unitTable = Container.Resolve<IValvariaUnitTable>();
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             IValvariaPropertiesForCutsTable table = assay.CreatePropertiesForCutsTable("recuttable" + Guid.NewGuid().ToString());
             IValvariaCutDescription cutdesc = table.Cuts.CreateCut();
             SetCutDescription(cutdesc, cut);
@@ -332,13 +210,13 @@ namespace BelneLia.TorroRex.PlotScreen
         private List<Point> GetInputPoints(IValvariaAssay assay, PlotCut cut)
         {
             var points = new List<Point>();
-            IValvariaPropertiesForCutsTable rawdata = assay.IsBackBlend ? assay.BackBlend.HeavyStreamRaw : assay.MergedRawData;
+            IValvariaPropertiesForCutsTable rawdata = GetRawData(assay);
             if (rawdata == null)
             {
                 return points;
             }
             IValvariaUnitTable unitTable = Container.Resolve<IValvariaUnitTable>();
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             foreach (IValvariaCutDescription cutdesc in rawdata.Cuts.Cuts.Where(c => IsCutEqual(assay, c, cut)))
             {
                 foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> kvp in rawdata.ValuesForCut(cutdesc))
@@ -357,12 +235,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 }
             }
             return points;
-        }
-
-        private static bool IsPlottable(double value)
-        {
-            return !double.IsNaN(value) && !double.IsInfinity(value) && value != -32767d
-                && Math.Abs(value - VALVARIAPreDefineValue.FEMPTY) > VALVARIAPreDefineValue.TOL;
         }
 
         /// <summary>
@@ -398,7 +270,7 @@ namespace BelneLia.TorroRex.PlotScreen
         /// </summary>
         private bool IsCutEqual(IValvariaAssay assay, IValvariaCutDescription cutdesc, PlotCut cut)
         {
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             IValvariaUnitValue cutunit = Container.Resolve<IValvariaUnitTable>().FindDimension("Temperature").FindValue(cut.Unit);
             double ibp = assay.InitialBoilingPoint.GetValueInUnits(tunit);
             double fbp = assay.FinalBoilingPoint.GetValueInUnits(tunit);
@@ -411,196 +283,21 @@ namespace BelneLia.TorroRex.PlotScreen
 
         private void SetAxisTitle()
         {
-            string tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature").Name;
+            string tunit = GlobeTemperatureUnit.Name;
             string temperature = VALVARIAPlotResource.TemperatureString + " (" + tunit + ") " + DistillationType;
             string yield = (IsByWt ? VALVARIAPlotResource.BasisStrList_Weight : VALVARIAPlotResource.BasisStrList_Volume) + " %";
             plotgraph.Axes.GetAxis(PlotAxisID.Bottom).Title = IsFlipCoordinates ? temperature : yield;
             plotgraph.Axes.GetAxis(PlotAxisID.Left).Title = IsFlipCoordinates ? yield : temperature;
         }
-
-        /// <summary>
-        /// A curve needs two points and an input series one; hidden or short series are hidden.
-        /// </summary>
-        private void UpdateShowPlotDataseries()
-        {
-            foreach (IDataSeries ds in DataSeriesCollection.ToList())
-            {
-                SeriesTagObject tag = ds.Tag as SeriesTagObject;
-                if (tag == null)
-                {
-                    continue;
-                }
-                if (tag.colorparam.dst == DataSeriesType.curve)
-                {
-                    OnDataPointsLack(!ShowCurve || ds.DataSource.Count < 2, ds);
-                }
-                else
-                {
-                    OnDataPointsLack(!ShowInputData || !IsAssayInputDataVisible(tag.assay) || ds.DataSource.Count == 0, ds);
-                }
-            }
-            PlotRefresh();
-            AutoScaleAxes(0, IsXAutoScale);
-            AutoScaleAxes(1, IsYAutoScale);
-            OnPropertyChanged("IsShowInputEnable");
-        }
-
-        /// <summary>
-        /// 0 is line and markers, 1 line only, 2 markers only; input series keep their markers.
-        /// </summary>
-        protected override void CurveDisplayTypeSelectedIndexOnChange(int index)
-        {
-            foreach (IDataSeries ds in DataSeriesCollection)
-            {
-                SeriesTagObject tag = ds.Tag as SeriesTagObject;
-                if (tag != null && tag.colorparam.dst == DataSeriesType.curve)
-                {
-                    SetCurveDisplayType(ds, index);
-                }
-            }
-            PlotRefresh();
-        }
-
-        private static void SetCurveDisplayType(IDataSeries ds, int index)
-        {
-            ds.LineStyle = index == 2 ? LineStyle.None : LineStyle.Solid;
-            ds.SymbolStyle = index == 1 ? SymbolStyle.None : SymbolStyle.Circle;
-            (ds.DataSource as IPlotDataStore).ToList().ForEach(p => p.HideSymbol = index == 1);
-        }
-        #endregion
-
-        #region Live changes
-        protected override void VALVARIAAssayChangeEventHandler(VALVARIAAssayChangeEventArgs args)
-        {
-            base.VALVARIAAssayChangeEventHandler(args);
-            if (args.ChangedType == VALVARIAAssayChangedType.Hidden || args.ChangedType == VALVARIAAssayChangedType.Visible
-                || !SelectedAssays.Any(a => args.AssaysID.Contains(a.uuid)))
-            {
-                return;
-            }
-            if (args.ChangedType == VALVARIAAssayChangedType.Deleted || args.ChangedType == VALVARIAAssayChangedType.CopiedAndDeleted)
-            {
-                SelectedAssays.RemoveAll(a => args.AssaysID.Contains(a.uuid));
-            }
-            IsDirty = true;
-            if (plotctrl.IsLoaded)
-            {
-                ForceUpdateForLiveChange();
-            }
-        }
-
-        protected override void VALVARIAGlobalUnitSetChangedEventHandler(VALVARIAGlobalUnitSetChangedEventArgs args)
-        {
-            base.VALVARIAGlobalUnitSetChangedEventHandler(args);
-            if (plotctrl.IsLoaded)
-            {
-                ForceUpdateForLiveChange();
-            }
-        }
-
-        protected override void plotctrl_Loaded(object sender, RoutedEventArgs e)
-        {
-            base.plotctrl_Loaded(sender, e);
-            ForceUpdateForLiveChange();
-        }
-
-        /// <summary>
-        /// Changes that arrive while the plot is not loaded are drawn when it loads.
-        /// </summary>
-        private void ForceUpdateForLiveChange()
-        {
-            if (!IsDirty)
-            {
-                return;
-            }
-            IsDirty = false;
-            IsGlobeUnitChanged = false;
-            Redraw();
-        }
         #endregion
 
         #region Restore Session
         /// <summary>
-        /// The assays, and the distillation property with its method, in the shape Restore reads.
+        /// The distillation property with its method.
         /// </summary>
-        public override string SID
+        protected override void AppendSessionProperties(VALVARIAXmlDataHelper ns, XmlElement props)
         {
-            get
-            {
-                var ns = new VALVARIAXmlDataHelper();
-                XmlElement plot = ns.CreateElement("Plot");
-                plot.SetAttribute("Type", "VALVARIACutDistillationPlotViewModel");
-                XmlElement assays = ns.CreateElement("Assays");
-                foreach (var assay in SelectedAssays)
-                {
-                    XmlElement assaynode = ns.CreateElement("Assay");
-                    assaynode.SetAttribute("Id", assay.uuid.ToString());
-                    assays.AppendChild(assaynode);
-                }
-                plot.AppendChild(assays);
-                XmlElement props = ns.CreateElement("Properties");
-                XmlElement propnode = ns.CreateElement("Property");
-                propnode.SetAttribute("Property", DistillationProperty);
-                propnode.SetAttribute("Method", DistillationType);
-                props.AppendChild(propnode);
-                plot.AppendChild(props);
-                return plot.OuterXml;
-            }
-        }
-
-        /// <summary>
-        /// Refills InitGraphParameters; the graph is drawn by InitPlotGraph.
-        /// </summary>
-        public override void Restore(string[] sid)
-        {
-            if (sid == null || sid.Length == 0)
-            {
-                return;
-            }
-            var ns = new VALVARIAXmlDataHelper();
-            XmlElement root = ns.ParseElement(sid[0]);
-            if (root == null)
-            {
-                return;
-            }
-            var assayuuids = new List<Guid>();
-            XmlNode assaysnode = ns.GetSubNodeByName(root, "Assays");
-            if (assaysnode != null)
-            {
-                foreach (XmlNode assaynode in assaysnode.ChildNodes)
-                {
-                    Guid uuid;
-                    if (Guid.TryParse(ns.GetAttributesValue(assaynode, "Id"), out uuid))
-                    {
-                        assayuuids.Add(uuid);
-                    }
-                }
-            }
-            var proplist = new List<PlotProperty>();
-            XmlNode propsnode = ns.GetSubNodeByName(root, "Properties");
-            if (propsnode != null)
-            {
-                foreach (XmlNode propnode in propsnode.ChildNodes)
-                {
-                    if (propnode.Attributes == null)
-                    {
-                        continue;
-                    }
-                    var prop = new PlotProperty();
-                    foreach (XmlAttribute attr in propnode.Attributes)
-                    {
-                        // Attributes are public fields of PlotProperty; unknown ones are skipped.
-                        var field = typeof(PlotProperty).GetField(attr.Name);
-                        if (field != null)
-                        {
-                            field.SetValue(prop, attr.Value);
-                        }
-                    }
-                    proplist.Add(prop);
-                }
-            }
-            InitGraphParameters.AssayUuidList = assayuuids;
-            InitGraphParameters.Proplist = proplist;
+            AppendPropertyNode(ns, props, "Property", DistillationProperty, "Method", DistillationType);
         }
         #endregion
     }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
-using System.Windows.Media;
 using System.Xml;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
@@ -11,7 +9,6 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.Controls.Plot;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Composite.Presentation.Commands;
 using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
@@ -21,7 +18,7 @@ namespace BelneLia.TorroRex.PlotScreen
     /// recut with the chosen viscosity evaluated at temperatures over the predefined range
     /// (widened to the measured temperatures), with the measured viscosities as input data.
     /// </summary>
-    public class VALVARIAViscosityTemperaturePlotViewModel : VALVARIAPlotParentViewModel
+    public class VALVARIAViscosityTemperaturePlotViewModel : VALVARIAAssayPlotViewModel
     {
         /// <summary>
         /// The temperature range is split into this many equal steps.
@@ -32,9 +29,6 @@ namespace BelneLia.TorroRex.PlotScreen
         private List<string> _ViscosityNameList = new List<string>();
         private string _ViscosityUnit;
         private List<string> _ViscosityUnitNameList = new List<string>();
-        private bool _ShowInputData = true;
-        private bool _ShowCurve = true;
-        private bool isInitialized = false;
 
         #region Construction
         public VALVARIAViscosityTemperaturePlotViewModel(IUnityContainer container, IEventAggregator eventAggregator)
@@ -42,7 +36,9 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             Type = "VALVARIAViscosityTemperaturePlotViewModel";
             plottype = PlotType.ViscosityTemperaturePlot;
-            InitBasicGraph();
+            InitBasicGraph(VALVARIAPlotResource.PlotGraphTitleViscosityTemperature);
+            // Viscosity spans decades, so the Y axis is logarithmic.
+            plotgraph.Axes.GetAxis(PlotAxisID.Left).AxisAnnotator = new LogarithmicAxisAnnotator();
             // As in the cut viscosity plot, the first filtered group holds the viscosities and
             // the first kinematic one is the default.
             ViscosityNameList = VALVARIAPropertyFilter.GetCorrectProperties(GetPropertyDisplaySource()).Select(kvp => kvp.Value).FirstOrDefault();
@@ -53,29 +49,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 ViscosityUnitNameList = GetUnitListByProperty(propName);
                 ViscosityUnit = ViscosityUnitNameList.FirstOrDefault();
             }
-        }
-
-        private void InitBasicGraph()
-        {
-            Graph graph = plotgraph;
-            graph.Title = VALVARIAPlotResource.PlotGraphTitleViscosityTemperature;
-            graph.AxesStyle = PlotAxesStyle.Embedded;
-            foreach (IGraphAxis axis in new[] { graph.Axes.GetAxis(PlotAxisID.Bottom), graph.Axes.GetAxis(PlotAxisID.Left) })
-            {
-                axis.Title = string.Empty;
-                axis.AxisAnnotator = new LinearAxisAnnotator();
-                axis.SetVisualElementVisibility(PlotAxisVisualElements.Edge, true);
-                axis.SetVisualElementVisibility(PlotAxisVisualElements.MinorGridLines, true);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Edge, PlotPredefinedValues.ColorEdge);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Labels, PlotPredefinedValues.ColorLabels);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MajorGridLines, PlotPredefinedValues.ColorMajorGridLines);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MajorTicks, PlotPredefinedValues.ColorMajorTicks);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MinorGridLines, PlotPredefinedValues.ColorMinorGridLines);
-                axis.SetVisualElementColour(PlotAxisVisualElements.MinorTicks, PlotPredefinedValues.ColorMinorTicks);
-                axis.SetVisualElementColour(PlotAxisVisualElements.Title, PlotPredefinedValues.ColorTitle);
-            }
-            // Viscosity spans decades, so the Y axis is logarithmic.
-            graph.Axes.GetAxis(PlotAxisID.Left).AxisAnnotator = new LogarithmicAxisAnnotator();
         }
         #endregion
 
@@ -119,33 +92,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 OnPropertyChanged("ViscosityUnit");
             }
         }
-
-        public bool IsShowInputEnable
-        {
-            get { return IsAllowInputDataForAssays(SelectedAssays); }
-        }
-
-        public bool ShowInputData
-        {
-            get { return _ShowInputData; }
-            set
-            {
-                _ShowInputData = value;
-                OnPropertyChanged("ShowInputData");
-                UpdateShowPlotDataseries();
-            }
-        }
-
-        public bool ShowCurve
-        {
-            get { return _ShowCurve; }
-            set
-            {
-                _ShowCurve = value;
-                OnPropertyChanged("ShowCurve");
-                UpdateShowPlotDataseries();
-            }
-        }
         #endregion
 
         /// <summary>
@@ -175,111 +121,44 @@ namespace BelneLia.TorroRex.PlotScreen
 
         #region Drawing
         /// <summary>
-        /// Resolves the assays of the current case and adopts the first passed viscosity with
-        /// its unit.
+        /// Adopts the first passed viscosity with its unit.
         /// </summary>
-        public void InitGraph(List<Guid> AssayUuidList, List<PlotProperty> Proplist)
+        protected override void ApplyPassedProperties(List<PlotProperty> Proplist)
         {
-            var caseobj = Container.Resolve<IValvariaDocument>().GetCurrentCase();
-            SelectedAssays = (AssayUuidList ?? new List<Guid>()).Select(id => caseobj.Assays.FirstOrDefault(a => a.uuid == id)).Where(a => a != null).ToList();
-
-            PlotProperty prop = (Proplist ?? new List<PlotProperty>()).FirstOrDefault(p => ViscosityNameList.Contains(p.Property));
+            PlotProperty prop = Proplist.FirstOrDefault(p => ViscosityNameList.Contains(p.Property));
             if (prop != null)
             {
                 Viscosity = prop.Property;
                 ViscosityUnitNameList = GetUnitListByProperty(Viscosity);
                 ViscosityUnit = ViscosityUnitNameList.Contains(prop.Unit) ? prop.Unit : ViscosityUnitNameList.FirstOrDefault();
             }
-            isInitialized = true;
-            Redraw();
-        }
-
-        public override void InitPlotGraph()
-        {
-            base.InitPlotGraph();
-            InitGraph(InitGraphParameters.AssayUuidList, InitGraphParameters.Proplist);
-            IsAxisXTitleVisible = true;
-            IsAxisYTitleVisible = true;
-            IsGraphTitleVisible = true;
-        }
-
-        public override void UpdateSelectedAssays(List<IValvariaAssay> assays)
-        {
-            base.UpdateSelectedAssays(assays);
-            SelectedAssays = assays;
-            Redraw();
         }
 
         /// <summary>
         /// Rebuilds one curve and one input series per assay.
         /// </summary>
-        private void Redraw()
+        protected override void DrawSeries()
         {
-            if (!isInitialized || string.IsNullOrEmpty(Viscosity))
+            string para = Viscosity;
+            foreach (IValvariaAssay assay in SelectedAssays)
             {
-                return;
-            }
-            Cursor previousCursor = Mouse.OverrideCursor;
-            Mouse.OverrideCursor = Cursors.Wait;
-            try
-            {
-                DataSeriesCollection.Clear();
-                PurifyCurrentColorDict(SelectedAssays);
-                string para = Viscosity;
-                foreach (IValvariaAssay assay in SelectedAssays)
+                List<Point> input = IsAssayInputDataVisible(assay) ? GetInputPoints(assay) : new List<Point>();
+                AddPoints(NewSeries(assay, DataSeriesType.curve, para, assay.Name), GetCurvePoints(assay, input));
+                if (IsAssayInputDataVisible(assay))
                 {
-                    List<Point> input = IsAssayInputDataVisible(assay) ? GetInputPoints(assay) : new List<Point>();
-                    AddPoints(NewSeries(assay, DataSeriesType.curve, para, assay.Name), GetCurvePoints(assay, input));
-                    if (IsAssayInputDataVisible(assay))
-                    {
-                        AddPoints(NewSeries(assay, DataSeriesType.input, para, assay.Name + " " + VALVARIAPlotResource.Text_MCPropertyPlot_InputDataString), input);
-                    }
+                    AddPoints(NewSeries(assay, DataSeriesType.input, para, assay.Name + " " + VALVARIAPlotResource.Text_MCPropertyPlot_InputDataString), input);
                 }
-                string tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature").Name;
-                plotgraph.Axes.GetAxis(PlotAxisID.Bottom).Title = VALVARIAPlotResource.TemperatureString + " (" + tunit + ")";
-                plotgraph.Axes.GetAxis(PlotAxisID.Left).Title = Viscosity + " (" + ViscosityUnit + ")";
-                UpdateShowPlotDataseries();
-                (AddTextCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
-                (EditLegendCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
             }
-            catch (Exception) { }
-            finally
-            {
-                Mouse.OverrideCursor = previousCursor;
-            }
+            plotgraph.Axes.GetAxis(PlotAxisID.Bottom).Title = VALVARIAPlotResource.TemperatureString + " (" + GlobeTemperatureUnit.Name + ")";
+            plotgraph.Axes.GetAxis(PlotAxisID.Left).Title = Viscosity + " (" + ViscosityUnit + ")";
         }
 
-        private void AddPoints(IDataSeries ds, List<Point> points)
+        /// <summary>
+        /// Nothing is drawn until a viscosity is chosen.
+        /// </summary>
+        protected override bool CanDraw
         {
-            IPlotDataStore store = ds.DataSource as IPlotDataStore;
-            foreach (Point p in points.OrderBy(p => p.X))
-            {
-                store.AddPoint(p.X, p.Y, string.Empty, false);
-            }
-        }
-
-        private IDataSeries NewSeries(IValvariaAssay assay, DataSeriesType dst, string para, string label)
-        {
-            IDataSeries ds = plotgraph.NewDataSeries();
-            // Input points take the colour of their curve the first time they are drawn.
-            if (dst == DataSeriesType.input && !IsExistColor4Type(assay.uuid, dst, para))
-            {
-                UpdateColor4DataSeries(assay.uuid, dst, GetProperColor4DataSeries(assay.uuid, DataSeriesType.curve, para), para);
-            }
-            Color color = GetProperColor4DataSeries(assay.uuid, dst, para);
-            ds.Label = label;
-            ds.LineColour = color;
-            ds.SymbolColour = color;
-            ds.FillBrush = new SolidColorBrush(color);
-            ds.LineStyle = dst == DataSeriesType.input ? LineStyle.None : LineStyle.Solid;
-            ds.SymbolStyle = dst == DataSeriesType.input ? SymbolStyle.Circle : SymbolStyle.None;
-            (ds.DataSource as IPlotDataStore).DataSourceType = PlotDataSourceType.NumericData;
-            ds.Tag = new SeriesTagObject() { assay = assay, colorparam = new ParamForColorsAutoAssigned() { uuid = assay.uuid, dst = dst, para = para } };
-            if (dst == DataSeriesType.curve)
-            {
-                SetCurveDisplayType(ds, CurveDisplayTypeSelectedIndex);
-            }
-            return ds;
+            get { return !string.IsNullOrEmpty(Viscosity); }
         }
 
         /// <summary>
@@ -290,7 +169,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             var points = new List<Point>();
             IValvariaUnitTable unitTable = Container.Resolve<IValvariaUnitTable>();
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             PlotTemperatureRange range = PlotPredefinedValues.PredefinedTemperatureRange;
             IValvariaUnitValue rangeunit = unitTable.FindDimension("Temperature").FindValue(range.Unit);
             double start = tunit.ConvertSIToThis(rangeunit.ConvertToSI(double.Parse(range.Min)));
@@ -335,12 +214,12 @@ namespace BelneLia.TorroRex.PlotScreen
         private List<Point> GetInputPoints(IValvariaAssay assay)
         {
             var points = new List<Point>();
-            IValvariaPropertiesForCutsTable rawdata = assay.IsBackBlend ? assay.BackBlend.HeavyStreamRaw : assay.MergedRawData;
+            IValvariaPropertiesForCutsTable rawdata = GetRawData(assay);
             if (rawdata == null || assay.AssayType == ValvariaAssayType.CrudeData)
             {
                 return points;
             }
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             foreach (IValvariaCutDescription cutdesc in rawdata.Cuts.Cuts.Where(c => IsWholeCrudeCut(assay, c)))
             {
                 foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> kvp in rawdata.ValuesForCut(cutdesc))
@@ -365,202 +244,21 @@ namespace BelneLia.TorroRex.PlotScreen
         /// </summary>
         private bool IsWholeCrudeCut(IValvariaAssay assay, IValvariaCutDescription cutdesc)
         {
-            IValvariaUnitValue tunit = Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
+            IValvariaUnitValue tunit = GlobeTemperatureUnit;
             double ibp = assay.InitialBoilingPoint.GetValueInUnits(tunit);
             double fbp = assay.FinalBoilingPoint.GetValueInUnits(tunit);
             return Math.Abs(Math.Max(ibp, cutdesc.LowerTemperature.GetValueInUnits(tunit)) - ibp) < VALVARIAPreDefineValue.TenTimesTOL
                 && Math.Abs(Math.Min(fbp, cutdesc.UpperTemperature.GetValueInUnits(tunit)) - fbp) < VALVARIAPreDefineValue.TenTimesTOL;
         }
-
-        private static bool IsPlottable(double value)
-        {
-            return !double.IsNaN(value) && !double.IsInfinity(value) && value != -32767d
-                && Math.Abs(value - VALVARIAPreDefineValue.FEMPTY) > VALVARIAPreDefineValue.TOL;
-        }
-
-        /// <summary>
-        /// A curve needs two points and an input series one; hidden or short series are hidden.
-        /// </summary>
-        private void UpdateShowPlotDataseries()
-        {
-            foreach (IDataSeries ds in DataSeriesCollection.ToList())
-            {
-                SeriesTagObject tag = ds.Tag as SeriesTagObject;
-                if (tag == null)
-                {
-                    continue;
-                }
-                if (tag.colorparam.dst == DataSeriesType.curve)
-                {
-                    OnDataPointsLack(!ShowCurve || ds.DataSource.Count < 2, ds);
-                }
-                else
-                {
-                    OnDataPointsLack(!ShowInputData || !IsAssayInputDataVisible(tag.assay) || ds.DataSource.Count == 0, ds);
-                }
-            }
-            PlotRefresh();
-            AutoScaleAxes(0, IsXAutoScale);
-            AutoScaleAxes(1, IsYAutoScale);
-            OnPropertyChanged("IsShowInputEnable");
-        }
-
-        /// <summary>
-        /// 0 is line and markers, 1 line only, 2 markers only; input series keep their markers.
-        /// </summary>
-        protected override void CurveDisplayTypeSelectedIndexOnChange(int index)
-        {
-            foreach (IDataSeries ds in DataSeriesCollection)
-            {
-                SeriesTagObject tag = ds.Tag as SeriesTagObject;
-                if (tag != null && tag.colorparam.dst == DataSeriesType.curve)
-                {
-                    SetCurveDisplayType(ds, index);
-                }
-            }
-            PlotRefresh();
-        }
-
-        private static void SetCurveDisplayType(IDataSeries ds, int index)
-        {
-            ds.LineStyle = index == 2 ? LineStyle.None : LineStyle.Solid;
-            ds.SymbolStyle = index == 1 ? SymbolStyle.None : SymbolStyle.Circle;
-            (ds.DataSource as IPlotDataStore).ToList().ForEach(p => p.HideSymbol = index == 1);
-        }
-        #endregion
-
-        #region Live changes
-        protected override void VALVARIAAssayChangeEventHandler(VALVARIAAssayChangeEventArgs args)
-        {
-            base.VALVARIAAssayChangeEventHandler(args);
-            if (args.ChangedType == VALVARIAAssayChangedType.Hidden || args.ChangedType == VALVARIAAssayChangedType.Visible
-                || !SelectedAssays.Any(a => args.AssaysID.Contains(a.uuid)))
-            {
-                return;
-            }
-            if (args.ChangedType == VALVARIAAssayChangedType.Deleted || args.ChangedType == VALVARIAAssayChangedType.CopiedAndDeleted)
-            {
-                SelectedAssays.RemoveAll(a => args.AssaysID.Contains(a.uuid));
-            }
-            IsDirty = true;
-            if (plotctrl.IsLoaded)
-            {
-                ForceUpdateForLiveChange();
-            }
-        }
-
-        protected override void VALVARIAGlobalUnitSetChangedEventHandler(VALVARIAGlobalUnitSetChangedEventArgs args)
-        {
-            base.VALVARIAGlobalUnitSetChangedEventHandler(args);
-            if (plotctrl.IsLoaded)
-            {
-                ForceUpdateForLiveChange();
-            }
-        }
-
-        protected override void plotctrl_Loaded(object sender, RoutedEventArgs e)
-        {
-            base.plotctrl_Loaded(sender, e);
-            ForceUpdateForLiveChange();
-        }
-
-        /// <summary>
-        /// Changes that arrive while the plot is not loaded are drawn when it loads.
-        /// </summary>
-        private void ForceUpdateForLiveChange()
-        {
-            if (!IsDirty)
-            {
-                return;
-            }
-            IsDirty = false;
-            IsGlobeUnitChanged = false;
-            Redraw();
-        }
         #endregion
 
         #region Restore Session
         /// <summary>
-        /// The assays, and the viscosity with its unit, in the shape Restore reads.
+        /// The viscosity with its unit.
         /// </summary>
-        public override string SID
+        protected override void AppendSessionProperties(VALVARIAXmlDataHelper ns, XmlElement props)
         {
-            get
-            {
-                var ns = new VALVARIAXmlDataHelper();
-                XmlElement plot = ns.CreateElement("Plot");
-                plot.SetAttribute("Type", "VALVARIAViscosityTemperaturePlotViewModel");
-                XmlElement assays = ns.CreateElement("Assays");
-                foreach (var assay in SelectedAssays)
-                {
-                    XmlElement assaynode = ns.CreateElement("Assay");
-                    assaynode.SetAttribute("Id", assay.uuid.ToString());
-                    assays.AppendChild(assaynode);
-                }
-                plot.AppendChild(assays);
-                XmlElement props = ns.CreateElement("Properties");
-                XmlElement propnode = ns.CreateElement("Property");
-                propnode.SetAttribute("Property", Viscosity);
-                propnode.SetAttribute("Unit", ViscosityUnit);
-                props.AppendChild(propnode);
-                plot.AppendChild(props);
-                return plot.OuterXml;
-            }
-        }
-
-        /// <summary>
-        /// Refills InitGraphParameters; the graph is drawn by InitPlotGraph.
-        /// </summary>
-        public override void Restore(string[] sid)
-        {
-            if (sid == null || sid.Length == 0)
-            {
-                return;
-            }
-            var ns = new VALVARIAXmlDataHelper();
-            XmlElement root = ns.ParseElement(sid[0]);
-            if (root == null)
-            {
-                return;
-            }
-            var assayuuids = new List<Guid>();
-            XmlNode assaysnode = ns.GetSubNodeByName(root, "Assays");
-            if (assaysnode != null)
-            {
-                foreach (XmlNode assaynode in assaysnode.ChildNodes)
-                {
-                    Guid uuid;
-                    if (Guid.TryParse(ns.GetAttributesValue(assaynode, "Id"), out uuid))
-                    {
-                        assayuuids.Add(uuid);
-                    }
-                }
-            }
-            var proplist = new List<PlotProperty>();
-            XmlNode propsnode = ns.GetSubNodeByName(root, "Properties");
-            if (propsnode != null)
-            {
-                foreach (XmlNode propnode in propsnode.ChildNodes)
-                {
-                    if (propnode.Attributes == null)
-                    {
-                        continue;
-                    }
-                    var prop = new PlotProperty();
-                    foreach (XmlAttribute attr in propnode.Attributes)
-                    {
-                        // Attributes are public fields of PlotProperty; unknown ones are skipped.
-                        var field = typeof(PlotProperty).GetField(attr.Name);
-                        if (field != null)
-                        {
-                            field.SetValue(prop, attr.Value);
-                        }
-                    }
-                    proplist.Add(prop);
-                }
-            }
-            InitGraphParameters.AssayUuidList = assayuuids;
-            InitGraphParameters.Proplist = proplist;
+            AppendPropertyNode(ns, props, "Property", Viscosity, "Unit", ViscosityUnit);
         }
         #endregion
     }
