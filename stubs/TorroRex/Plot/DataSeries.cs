@@ -96,9 +96,7 @@ namespace BelneLia.Visualisation.Controls.Plot
         object X { get; }
         object Y { get; }
         double? Z { get; }
-        string Label { get; }
         bool NewSegment { get; }
-        object Tag { get; }
         bool HideSymbol { get; set; }
     }
 

@@ -25,8 +25,6 @@ namespace BelneLia.Visualisation.CommonShell
     public interface IScreenFactoryCatalog
     {
         void RegisterScreenFactory(string factoryKey, Type screenType);
-
-        object CreateScreen(string factoryKey);
     }
 
     public class ScreenFactoryCatalog : IScreenFactoryCatalog

@@ -86,24 +86,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
         }
 
-        public bool Close()
-        {
-            CancelEventArgs args = new CancelEventArgs();
-            EventHandler<CancelEventArgs> closing = Closing;
-            if (closing != null)
-            {
-                closing(this, args);
-            }
-
-            if (args.Cancel)
-            {
-                return false;
-            }
-
-            OnClosed(EventArgs.Empty);
-            return true;
-        }
-
         protected virtual void OnClosed(EventArgs args)
         {
             EventHandler closed = Closed;
@@ -142,15 +124,5 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     {
         public static readonly DependencyProperty HelpIdProperty =
             DependencyProperty.RegisterAttached("HelpId", typeof(string), typeof(VALVARIAHelpProvider));
-
-        public static string GetHelpId(DependencyObject element)
-        {
-            return (string)element.GetValue(HelpIdProperty);
-        }
-
-        public static void SetHelpId(DependencyObject element, string value)
-        {
-            element.SetValue(HelpIdProperty, value);
-        }
     }
 }

@@ -110,12 +110,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
     public class VALVARIAViewModelCommand
     {
-        public VALVARIAViewModelCommand(string name)
-        {
-            Name = name;
-            Output = new VALVARIACommandComplexResult();
-        }
-
         public string Name { get; private set; }
 
         public VALVARIACommandComplexResult Output { get; private set; }
