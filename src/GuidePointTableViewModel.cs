@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using BelneLia.TorroRex.GridControls;
@@ -8,7 +7,6 @@ using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.Utility;
 using Unity;
 
 namespace BelneLia.TorroRex.PlotScreen
@@ -19,7 +17,7 @@ namespace BelneLia.TorroRex.PlotScreen
     /// temperature (in the case's temperature unit) and value (in the property's unit); the last
     /// row is a blank row for a new point.
     /// </summary>
-    public class GuidePointTableViewModel : VALVARIABasicViewModel, INotifyPropertyChanged
+    public class GuidePointTableViewModel : VALVARIABasicViewModel
     {
         private const int TemperatureColumn = 3;
         private const int ValueColumn = 4;
@@ -28,6 +26,9 @@ namespace BelneLia.TorroRex.PlotScreen
         private readonly VALVARIAPropertyProfileViewModel _PlotViewModel;
         private readonly IValvariaAssay _Assay;
         private List<Point> _GuidePoints;
+        /// <summary>
+        /// The table BuildData built last, over the records of _RawData.
+        /// </summary>
         private DataTable _Table;
         private VALVARIADataCollection _RawData = new VALVARIADataCollection();
 
@@ -52,19 +53,6 @@ namespace BelneLia.TorroRex.PlotScreen
         public IValvariaUnitTable UnitTable
         {
             get { return _Container.Resolve<IValvariaUnitTable>(); }
-        }
-
-        /// <summary>
-        /// The grid's data source, rebuilt by BuildData.
-        /// </summary>
-        public DataTable Table
-        {
-            get { return _Table; }
-            private set
-            {
-                _Table = value;
-                OnPropertyChanged("Table");
-            }
         }
 
         /// <summary>
@@ -104,7 +92,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 // A rebuild starts from what the table holds now.
                 _GuidePoints = GuidePoints;
             }
-            Table = BuildBindingData();
+            _Table = BuildBindingData();
         }
 
         /// <summary>
@@ -171,20 +159,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 CanSorting = false,
                 BindingMode = mode
             };
-        }
-
-        #endregion
-
-        #region Implement INotifyPropertyChanged
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void OnPropertyChanged(string property)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-            }
         }
 
         #endregion

@@ -14,9 +14,6 @@ namespace BelneLia.TorroRex.PlotScreen
     /// </summary>
     public class PlotTextBox : TextBox
     {
-        private IGraphTextAnnotation _annotation;
-        private RotateTransform _RT = new RotateTransform(0.0);
-
         public PlotTextBox()
         {
             this.IsReadOnly = true;
@@ -29,20 +26,12 @@ namespace BelneLia.TorroRex.PlotScreen
             this.Padding = new Thickness(0);
         }
 
-        public IGraphTextAnnotation annotation
-        {
-            get { return _annotation; }
-            set { _annotation = value; }
-        }
+        public IGraphTextAnnotation annotation { get; set; }
 
         /// <summary>
-        /// Never null; the annotation's content is given this same instance as its render
-        /// transform, so changing Angle turns the content.
+        /// The annotation's content is given this same instance as its render transform, so
+        /// changing Angle turns the content.
         /// </summary>
-        public RotateTransform RT
-        {
-            get { return _RT; }
-            set { _RT = value ?? new RotateTransform(0.0); }
-        }
+        public RotateTransform RT { get; } = new RotateTransform(0.0);
     }
 }

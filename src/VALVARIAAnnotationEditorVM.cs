@@ -38,8 +38,6 @@ namespace BelneLia.TorroRex.PlotScreen
 
         private readonly PlotCtrl _plotctrl;
         private readonly Graph _plotgraph;
-        private PlotTextAndFont _PTAF = new PlotTextAndFont();
-        private bool _IsEditMode = false;
         private bool _IsOKEnable = true;
         private bool _IsReady = false;
         private bool _IsHooked = false;
@@ -60,20 +58,12 @@ namespace BelneLia.TorroRex.PlotScreen
         /// <summary>
         /// The text and font the editor shows and hands back on OK.
         /// </summary>
-        public PlotTextAndFont PTAF
-        {
-            get { return _PTAF; }
-            set { _PTAF = value ?? new PlotTextAndFont(); }
-        }
+        public PlotTextAndFont PTAF { get; set; } = new PlotTextAndFont();
 
         /// <summary>
         /// True while an existing annotation is being edited, false when a new one is added.
         /// </summary>
-        public bool IsEditMode
-        {
-            get { return _IsEditMode; }
-            private set { _IsEditMode = value; }
-        }
+        public bool IsEditMode { get; private set; }
 
         public bool IsOKEnable
         {

@@ -17,7 +17,7 @@ namespace BelneLia.TorroRex.PlotScreen
     {
         private static readonly List<string> PredefinedFontSizes = new List<string>() { "8", "9", "10", "11", "12", "14", "16", "18", "20", "22", "24", "26", "28", "36", "48", "72" };
 
-        private GraphElementPosition _LegendPosition = GraphElementPosition.FloatingNorthWest;
+        private readonly GraphElementPosition _LegendPosition = GraphElementPosition.FloatingNorthWest;
         private List<PlotLegend> _LegendList = new List<PlotLegend>();
         private List<FontFamily> _LegendFontFamilies;
         private FontFamily _LegendFontFamiliesSelectedItem;
@@ -79,11 +79,6 @@ namespace BelneLia.TorroRex.PlotScreen
         public GraphElementPosition LegendPosition
         {
             get { return _LegendPosition; }
-            set
-            {
-                _LegendPosition = value;
-                OnPropertyChanged("LegendPosition");
-            }
         }
 
         /// <summary>

@@ -17,7 +17,6 @@ namespace BelneLia.TorroRex.PlotScreen
     public partial class VALVARIANewPropertyParameterControl : UserControl, IValvariaCompositeControl
     {
         private VALVARIANewPropertyParameterControlViewModel _ViewModel;
-        private bool _IsAllowChangeProperty = true;
         /// <summary>
         /// Set while the control itself refills the choices, so the selection changes that causes
         /// are not taken for the user's.
@@ -34,10 +33,9 @@ namespace BelneLia.TorroRex.PlotScreen
         /// </summary>
         public bool IsAllowChangeProperty
         {
-            get { return _IsAllowChangeProperty; }
+            get { return cb_Group.IsEnabled; }
             set
             {
-                _IsAllowChangeProperty = value;
                 cb_Group.IsEnabled = value;
                 cb_Property.IsEnabled = value;
             }
