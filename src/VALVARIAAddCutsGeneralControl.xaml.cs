@@ -455,6 +455,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
             var index = MainGrid.BoundRows.ToList().IndexOf(selectedRow);
             var data = new VALVARIADataRecord();
+            data.Tag = new PlotCut();
             // A new record holds three columns: a default cut name followed by two empty values,
             // matching the three tooltip columns used by validation.
             data.DataColumns.Add(VALVARIABasicScreensResource.TextNewCut);

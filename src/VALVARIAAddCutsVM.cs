@@ -349,8 +349,7 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         /// <summary>
-        /// Rows are matched by PlotCut.Equals on the record Tag. Rows built from the default
-        /// template carry a VALVARIADataTag and never match. If several match, the last one is
+        /// Rows are matched by PlotCut.Equals on the record Tag. If several match, the last one is
         /// removed.
         /// </summary>
         public void DeletePlotCut(PlotCut pc)
@@ -457,7 +456,7 @@ namespace BelneLia.TorroRex.PlotScreen
                     tag.UnitTable = UnitTable;
                     tag.DataType = VALVARIADataColumnType.Number;
 
-                    recordNew.Tag = tag;
+                    recordNew.Tag = item;
                     recordNew.DataColumns.Add(item.Name);
                     recordNew.DataColumns.Add(item.LowerTemperature);
                     recordNew.DataColumns.Add(item.UpperTemperature);
@@ -573,7 +572,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             get
             {
-                return NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
+                return NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
             }
         }
 

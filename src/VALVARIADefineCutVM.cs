@@ -450,8 +450,8 @@ namespace BelneLia.TorroRex.PlotScreen
 
             this._PreviousCut = gg;
 
-            this.CutUnit.Unit = UnitToBeShow.Name;
             this.BuildData();
+            this.CutUnit.Unit = UnitToBeShow.Name;
         }
 
         public void Restore()
@@ -663,14 +663,14 @@ namespace BelneLia.TorroRex.PlotScreen
 
         private string CurrentDecimalSymbol
         {
-            get { return NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator; }
+            get { return NumberFormatInfo.CurrentInfo.NumberDecimalSeparator; }
         }
 
         private string UpdateTheDecimalSymbol(string oldString)
         {
             double doubleValue = 0;
             string newString = oldString;
-            // Both "." and "," become the current culture's currency decimal separator before
+            // Both "." and "," become the current culture's number decimal separator before
             // parsing. With "," as that separator, "350.5" becomes "350,5" and then "350,5000".
             // Text that does not parse is returned with only the replacement applied, so "IBP"
             // comes back unchanged.
@@ -683,7 +683,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
             if (double.TryParse(newString, out doubleValue))
             {
-                newString = doubleValue.ToString("0.0000", CultureInfo.CurrentUICulture);
+                newString = doubleValue.ToString("0.0000", CultureInfo.CurrentCulture);
                 return newString;
             }
 

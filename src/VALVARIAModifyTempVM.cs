@@ -423,7 +423,7 @@ namespace BelneLia.TorroRex.PlotScreen
         /// </summary>
         private string CurrentDecimalSymbol
         {
-            get { return System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator; }
+            get { return System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator; }
         }
 
         /// <summary>

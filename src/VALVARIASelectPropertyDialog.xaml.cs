@@ -46,7 +46,9 @@ namespace BelneLia.TorroRex.PlotScreen
                 _ViewModel.setY1(selectedProperties[0]);
             }
             _ViewModel.setY2(selectedProperties != null && selectedProperties.Count > 1 ? selectedProperties[1] : null);
+            _IsUpdating = true;
             this.DataContext = _ViewModel;
+            _IsUpdating = false;
         }
 
         /// <summary>

@@ -183,10 +183,22 @@ namespace BelneLia.TorroRex.PlotScreen
             var curUnit = VM.Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature");
             if (_PreviousTemperatureRange != null)
             {
-                UnitTable.FindDimension("Temperature").FindValue(_PreviousTemperatureRange.Unit);
-                // This writes the case's current temperature unit into the caller's range object,
-                // which is the same instance tested below, so that unit is chosen when it is in
-                // UnitList.
+                IValvariaUnitValue previousUnit = UnitTable.FindDimension("Temperature").FindValue(_PreviousTemperatureRange.Unit);
+                double value;
+                if (previousUnit != null && previousUnit.Name != curUnit.Name)
+                {
+                    if (double.TryParse(_PreviousTemperatureRange.Min, out value))
+                    {
+                        _PreviousTemperatureRange.Min = curUnit.ConvertSIToThis(previousUnit.ConvertToSI(value)).ToString();
+                    }
+                    if (double.TryParse(_PreviousTemperatureRange.Max, out value))
+                    {
+                        _PreviousTemperatureRange.Max = curUnit.ConvertSIToThis(previousUnit.ConvertToSI(value)).ToString();
+                    }
+                }
+                // This writes the range, converted to the case's current temperature unit, into the
+                // caller's range object, which is the same instance tested below, so that unit is
+                // chosen when it is in UnitList.
                 _PreviousTemperatureRange.Unit = curUnit.Name;
             }
             UnitList = new List<string>();
@@ -361,7 +373,7 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         private string CurrentDecimalSymbol
-        { get { return System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator; } }
+        { get { return System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator; } }
 
 
         /// <summary>

@@ -98,6 +98,13 @@ namespace BelneLia.TorroRex.Utility
             _initializing = true;
             _tag = data as VALVARIADataTag;
             _units = UnitsOf(_tag);
+            if (_units.Count == 0 && _tag != null && _tag.PropertyParameter != null && GroupList != null)
+            {
+                // A property's units are looked up by its group and name in GroupList.
+                IValvariaProperty property = GroupList.Where(g => g.Name == _tag.PropertyParameter.Group && g.Properties != null)
+                    .SelectMany(g => g.Properties).FirstOrDefault(p => p.Name == _tag.PropertyParameter.PropertyName);
+                _units = property == null || property.Units == null ? _units : property.Units.Values.ToList();
+            }
             _unitList.ItemsSource = _units;
             string current = CurrentUnitName(_tag);
             _unitList.SelectedItem = _units.FirstOrDefault(u => u.Name == current);
