@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BelneLia.TorroRex.PlotScreen;
 using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
@@ -65,6 +66,28 @@ namespace PlotScreen.Tests
                 Assert.Empty(parse(new List<object> { Tag("Viscosity", 50) }));
                 Assert.Empty(parse(new List<VALVARIADataTag>()));
             }
+        }
+
+        [Fact]
+        public void TabsAreNumberedPerPlotKindAndTheLastFreedNumberIsReused()
+        {
+            new VALVARIAPlotManager(new UnityContainer(), new EventAggregator());
+            MethodInfo getNew = typeof(VALVARIAPlotManager).GetMethod("GetNewScreenIndexOfType", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<PlotType, int> next = kind => (int)getNew.Invoke(null, new object[] { kind });
+
+            // The cut property view model's spelling numbers the same tabs as the manager's.
+            Assert.Equal(1, next(PlotType.Cutproperty));
+            Assert.Equal(2, next(PlotType.CutPropertyPlot));
+            Assert.Equal(3, next(PlotType.Cutproperty));
+            Assert.Equal(1, next(PlotType.LineGraph));
+
+            VALVARIAPlotManager.RemoveScreenIndexOfType(PlotType.Cutproperty, 3);
+            Assert.Equal(3, next(PlotType.Cutproperty));
+            VALVARIAPlotManager.RemoveScreenIndexOfType(PlotType.Cutproperty, 2);
+            Assert.Equal(4, next(PlotType.Cutproperty));
+
+            // The bubble plot is not numbered.
+            Assert.Equal(-1, next(PlotType.BubbleFlotPlot));
         }
     }
 }
