@@ -99,15 +99,6 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             get { return Container.Resolve<IValvariaDocument>().GetCurrentCase().CurrentUnits.GetUnitValueForDimension("Temperature"); }
         }
-
-        /// <summary>
-        /// Whether the ribbon offers ShowInputData; only then is IsShowInputEnable notified after
-        /// the series were shown or hidden.
-        /// </summary>
-        protected virtual bool OffersInputData
-        {
-            get { return true; }
-        }
         #endregion
 
         #region Drawing
@@ -118,14 +109,14 @@ namespace BelneLia.TorroRex.PlotScreen
         public virtual void InitGraph(List<Guid> AssayUuidList, List<PlotProperty> Proplist)
         {
             var caseobj = Container.Resolve<IValvariaDocument>().GetCurrentCase();
-            SelectedAssays = (AssayUuidList ?? new List<Guid>()).Select(id => caseobj.Assays.FirstOrDefault(a => a.uuid == id)).Where(a => a != null).ToList();
-            ApplyPassedProperties(Proplist ?? new List<PlotProperty>());
+            SelectedAssays = AssayUuidList.Select(id => caseobj.Assays.FirstOrDefault(a => a.uuid == id)).Where(a => a != null).ToList();
+            ApplyPassedProperties(Proplist);
             isInitialized = true;
             Redraw();
         }
 
         /// <summary>
-        /// Adopts the properties passed to InitGraph, never null.
+        /// Adopts the properties passed to InitGraph.
         /// </summary>
         protected abstract void ApplyPassedProperties(List<PlotProperty> Proplist);
 
@@ -297,11 +288,46 @@ namespace BelneLia.TorroRex.PlotScreen
                 }
             }
             PlotRefresh();
-            AutoScaleAxes(0, IsXAutoScale);
-            AutoScaleAxes(1, IsYAutoScale);
-            if (OffersInputData)
+            UpdateAxesScaling();
+            OnPropertyChanged("IsShowInputEnable");
+        }
+
+        /// <summary>
+        /// An auto-scaled axis shows the range of the data, widened when flat; a manually scaled
+        /// one keeps the limits the user typed.
+        /// </summary>
+        private void UpdateAxesScaling()
+        {
+            IGraphAxis xaxis = plotgraph.Axes.GetAxis(PlotAxisID.Bottom);
+            IGraphAxis yaxis = plotgraph.Axes.GetAxis(PlotAxisID.Left);
+            if (IsXAutoScale)
             {
-                OnPropertyChanged("IsShowInputEnable");
+                xaxis.Scaling = PlotAxisScaling.Auto;
+            }
+            if (IsYAutoScale)
+            {
+                yaxis.Scaling = PlotAxisScaling.Auto;
+            }
+            PlotRefresh();
+            if (IsXAutoScale && xaxis.DataRange.Minimum.Valid)
+            {
+                double offset = 0;
+                if (Math.Abs(xaxis.DataRange.Minimum.Value - xaxis.DataRange.Maximum.Value) < VALVARIAPreDefineValue.TOL)
+                {
+                    offset = VALVARIAPreDefineValue.TenTimesTOL * 100;
+                }
+                xmin = VALVARIAPlotAxisScaleViewModel.FormatDouble(xaxis.DataRange.Minimum.Value - offset);
+                xmax = VALVARIAPlotAxisScaleViewModel.FormatDouble(xaxis.DataRange.Maximum.Value + offset);
+            }
+            if (IsYAutoScale && yaxis.DataRange.Minimum.Valid)
+            {
+                double offset = 0;
+                if (Math.Abs(yaxis.DataRange.Minimum.Value - yaxis.DataRange.Maximum.Value) < VALVARIAPreDefineValue.TOL)
+                {
+                    offset = VALVARIAPreDefineValue.TenTimesTOL * 100;
+                }
+                ymin = VALVARIAPlotAxisScaleViewModel.FormatDouble(yaxis.DataRange.Minimum.Value - offset);
+                ymax = VALVARIAPlotAxisScaleViewModel.FormatDouble(yaxis.DataRange.Maximum.Value + offset);
             }
         }
 

@@ -130,10 +130,10 @@ namespace BelneLia.TorroRex.PlotScreen
             PlotProperty prop = Proplist.FirstOrDefault(p => p.Property == VolDistillationProperty || p.Property == MassDistillationProperty);
             if (prop != null)
             {
-                _SelectedBasisItem = prop.Property == MassDistillationProperty ? VALVARIAPlotResource.BasisStrList_Weight : VALVARIAPlotResource.BasisStrList_Volume;
+                SelectedBasisItem = prop.Property == MassDistillationProperty ? VALVARIAPlotResource.BasisStrList_Weight : VALVARIAPlotResource.BasisStrList_Volume;
                 if (DistillationTypeList.Contains(prop.Method))
                 {
-                    _DistillationType = prop.Method;
+                    DistillationType = prop.Method;
                 }
             }
         }

@@ -162,6 +162,7 @@ namespace BelneLia.TorroRex.PlotScreen
             set
             {
                 _PropertyUnitList = value;
+                OnPropertyChanged("PropertyUnitList");
             }
         }
 

@@ -41,6 +41,8 @@ namespace BelneLia.TorroRex.PlotScreen
             Type = "VALVARIAPropertyProfileViewModel";
             plottype = PlotType.PropertyProfilePlot;
             InitBasicGraph(VALVARIAPlotResource.PropertyProfileFullName);
+            PropertyDisplaySource = VALVARIAPropertyDisplaySource.BulkProperty;
+            PropertyFilterDictionary = VALVARIAPropertyFilter.GetCorrectProperties(PropertyDisplaySource);
         }
 
         protected override void InitializeCommand()
@@ -54,11 +56,6 @@ namespace BelneLia.TorroRex.PlotScreen
         public PlotProperty SelectedProperty
         {
             get { return _SelectedProperty; }
-            set
-            {
-                _SelectedProperty = value;
-                OnPropertyChanged("SelectedProperty");
-            }
         }
 
         /// <summary>
@@ -115,7 +112,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             if (list != null && list.Count > 0 && list[0] != null)
             {
-                SelectedProperty = list[0];
+                _SelectedProperty = list[0];
                 Redraw();
             }
         }
@@ -152,7 +149,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             if (Proplist.Count > 0 && !string.IsNullOrEmpty(Proplist[0].Property))
             {
-                SelectedProperty = Proplist[0];
+                _SelectedProperty = Proplist[0];
             }
         }
 
@@ -188,14 +185,6 @@ namespace BelneLia.TorroRex.PlotScreen
         protected override bool IsInputSeriesHidden(SeriesTagObject tag, IDataSeries ds)
         {
             return !ShowCut || ds.DataSource.Count < 2;
-        }
-
-        /// <summary>
-        /// The ribbon offers ShowCut instead of ShowInputData.
-        /// </summary>
-        protected override bool OffersInputData
-        {
-            get { return false; }
         }
 
         /// <summary>

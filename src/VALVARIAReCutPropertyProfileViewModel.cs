@@ -134,14 +134,6 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         /// <summary>
-        /// The ribbon has no input data switch.
-        /// </summary>
-        protected override bool OffersInputData
-        {
-            get { return false; }
-        }
-
-        /// <summary>
         /// The engine's curve of the property over the whole crude.
         /// </summary>
         private List<Point> GetCurvePoints(IValvariaAssay assay, PlotProperty prop, IValvariaUnitValue unit)
