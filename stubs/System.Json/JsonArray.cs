@@ -1,7 +1,6 @@
 // Stand-in for the old System.Json library: own code written from the module's calls, built on System.Text.Json.
 using System.Collections;
 using System.Collections.Generic;
-using System.Text.Json;
 
 namespace System.Json
 {
@@ -29,16 +28,6 @@ namespace System.Json
         internal void Append(JsonValue value)
         {
             items.Add(value);
-        }
-
-        internal override void Write(Utf8JsonWriter writer)
-        {
-            writer.WriteStartArray();
-            foreach (JsonValue item in items)
-            {
-                Write(writer, item);
-            }
-            writer.WriteEndArray();
         }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the old System.Json library: own code written from the module's calls, built on System.Text.Json.
 using System;
-using System.IO;
-using System.Text;
 using System.Text.Json;
 
 namespace System.Json
@@ -33,8 +31,8 @@ namespace System.Json
         }
 
         /// <summary>
-        /// Converts the value to the given type. Objects and arrays can only be read as a type
-        /// they already are; primitives convert (see <see cref="JsonPrimitive"/>).
+        /// Reads the value as the given type. Objects and arrays can't be read; primitives read as
+        /// string (see <see cref="JsonPrimitive"/>).
         /// </summary>
         public virtual object ReadAs(Type type)
         {
@@ -43,42 +41,7 @@ namespace System.Json
                 throw new ArgumentNullException("type");
             }
 
-            if (type.IsInstanceOfType(this))
-            {
-                return this;
-            }
-
             throw new NotSupportedException("Cannot read a " + GetType().Name + " as " + type.FullName + ".");
-        }
-
-        /// <summary>
-        /// Returns the value as JSON text.
-        /// </summary>
-        public override string ToString()
-        {
-            using (MemoryStream stream = new MemoryStream())
-            {
-                using (Utf8JsonWriter writer = new Utf8JsonWriter(stream))
-                {
-                    Write(writer);
-                }
-
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
-        }
-
-        internal abstract void Write(Utf8JsonWriter writer);
-
-        internal static void Write(Utf8JsonWriter writer, JsonValue value)
-        {
-            if (value == null)
-            {
-                writer.WriteNullValue();
-            }
-            else
-            {
-                value.Write(writer);
-            }
         }
 
         internal static JsonValue FromElement(JsonElement element)
@@ -102,16 +65,16 @@ namespace System.Json
                     return array;
 
                 case JsonValueKind.String:
-                    return new JsonPrimitive(JsonPrimitiveKind.String, element.GetString());
+                    return new JsonPrimitive(element.GetString());
 
                 case JsonValueKind.Number:
-                    return new JsonPrimitive(JsonPrimitiveKind.Number, element.GetRawText());
+                    return new JsonPrimitive(element.GetRawText());
 
                 case JsonValueKind.True:
-                    return new JsonPrimitive(JsonPrimitiveKind.Boolean, "true");
+                    return new JsonPrimitive("true");
 
                 case JsonValueKind.False:
-                    return new JsonPrimitive(JsonPrimitiveKind.Boolean, "false");
+                    return new JsonPrimitive("false");
 
                 default:
                     return null;

@@ -1,5 +1,9 @@
 // Stand-in for the host's assay calculations: IValvariaCalculateAssay, IValvariaPlotsForRecut, Overlaps and the recut mapping and result lists.
+// Overlaps is a plain stand-in for the host's distillation engine: no assay is distilled; a cut's temperature at each
+// yield lies straight between its mapped lower and upper temperatures, and each cut tag takes an equal share of the flow.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Unity;
 
@@ -104,18 +108,32 @@ namespace BelneLia.TorroRex.Infrastructure
 
         public Dictionary<string, string> PropInfo { get; set; }
 
+        private readonly Dictionary<Tuple<string, string>, double[]> distYields = new Dictionary<Tuple<string, string>, double[]>();
+
+        // Nothing to work out ahead: GetDistTemp reads the cut map itself.
         public void ShortCutDistillationForAMInWorkThreadFromOOMF_MultiTower(List<IValvariaAssay> assays)
         {
         }
 
+        // For each yield (in %) stored for the assay and cut, the temperature that far between the cut's lower and
+        // upper temperatures (NaN when a bound is not a number, e.g. "IBP"); the flow is 100 % over the cut tags.
         public void GetDistTemp(string assayName, string cutTagName, out double[] disTemp, out double wtFlow)
         {
-            disTemp = new double[0];
-            wtFlow = 0;
+            double[] yields;
+            distYields.TryGetValue(Tuple.Create(assayName, cutTagName), out yields);
+            var cut = Mapping.CutMap.Items.FirstOrDefault(x => x.Tag == cutTagName);
+            double lower, upper;
+            if (yields == null || cut == null || !double.TryParse(cut.IBP, out lower) || !double.TryParse(cut.FBP, out upper))
+            {
+                lower = upper = double.NaN;
+            }
+            disTemp = (yields ?? new double[0]).Select(y => lower + (upper - lower) * y / 100).ToArray();
+            wtFlow = AllCutTagList.Contains(cutTagName) ? 100.0 / AllCutTagList.Count : 0;
         }
 
         public void SetDistYield(string assayName, string prodName, double[] distYield, int numDist)
         {
+            distYields[Tuple.Create(assayName, prodName)] = distYield.Take(numDist).ToArray();
         }
     }
 }

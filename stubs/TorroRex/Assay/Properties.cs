@@ -56,6 +56,9 @@ namespace BelneLia.TorroRex.Infrastructure
         IValvariaUnitDimension ParameterUnits { get; }
 
         string ParameterUnitDimensionName { get; }
+
+        // A printf-style format for the property's values, e.g. "%.2f".
+        string ValueFormat { get; }
     }
 
     public interface IValvariaPropertyInstance

@@ -40,11 +40,5 @@ namespace BelneLia.Visualisation.Controls.Support
 
     public class DoActionEventArgs<T> : EventArgs
     {
-        public DoActionEventArgs(T args)
-        {
-            Args = args;
-        }
-
-        public T Args { get; }
     }
 }

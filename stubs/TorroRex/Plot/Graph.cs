@@ -18,7 +18,7 @@ namespace BelneLia.Visualisation.Controls.Plot
         public Graph()
         {
             GraphLayout = new GraphLayout();
-            Axes = new GraphAxes(GraphLayout);
+            Axes = new GraphAxes(GraphLayout, this);
             Renderer = new PlotRenderer(null);
             DataSeriesCollection = new DataSeriesCollection();
             AnnotationCollection = new Collection<IGraphAnnotation>();
@@ -73,10 +73,12 @@ namespace BelneLia.Visualisation.Controls.Plot
     {
         private readonly Dictionary<PlotAxisID, IGraphAxis> _axes = new Dictionary<PlotAxisID, IGraphAxis>();
         private readonly GraphLayout _layout;
+        private readonly Graph _graph;
 
-        public GraphAxes(GraphLayout layout)
+        internal GraphAxes(GraphLayout layout, Graph graph)
         {
             _layout = layout;
+            _graph = graph;
             Renderer = new PlotRenderer(null);
             GetAxis(PlotAxisID.Bottom);
             GetAxis(PlotAxisID.Left);
@@ -90,7 +92,7 @@ namespace BelneLia.Visualisation.Controls.Plot
             IGraphAxis axis;
             if (!_axes.TryGetValue(id, out axis))
             {
-                axis = new GraphAxis();
+                axis = new GraphAxis(_graph, id);
                 _axes.Add(id, axis);
             }
             return axis;

@@ -1,5 +1,7 @@
 // Stand-in for the host's plot control axes: IGraphAxis, GraphAxis, AxisDataRange, AxisLimit, AxisAnnotator, LinearAxisAnnotator, LogarithmicAxisAnnotator.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media;
 
 namespace BelneLia.Visualisation.Controls.Plot
@@ -21,11 +23,16 @@ namespace BelneLia.Visualisation.Controls.Plot
     {
         private readonly Dictionary<PlotAxisVisualElements, bool> _visibility = new Dictionary<PlotAxisVisualElements, bool>();
         private readonly Dictionary<PlotAxisVisualElements, Color> _colours = new Dictionary<PlotAxisVisualElements, Color>();
+        private readonly Graph _graph;
+        private readonly PlotAxisID _id;
+        private AxisDataRange _dataRange;
 
-        public GraphAxis()
+        internal GraphAxis(Graph graph, PlotAxisID id)
         {
+            _graph = graph;
+            _id = id;
             AxisAnnotator = new LinearAxisAnnotator();
-            DataRange = new AxisDataRange();
+            _dataRange = new AxisDataRange();
         }
 
         public string Title { get; set; }
@@ -36,7 +43,25 @@ namespace BelneLia.Visualisation.Controls.Plot
 
         public AxisAnnotator AxisAnnotator { get; set; }
 
-        public AxisDataRange DataRange { get; }
+        // On a manual range, the range last set; otherwise the least and greatest of the visible series' values mapped
+        // to this axis (no range when there are none), which a later switch to manual keeps.
+        public AxisDataRange DataRange
+        {
+            get
+            {
+                if (Scaling != PlotAxisScaling.Manual_Range)
+                {
+                    var values = _graph.DataSeriesCollection.OfType<DataSeries>().Where(s => s.Visible)
+                        .SelectMany(s => s.DataSource.Select(p => s.XAxis == _id ? p.X : null)
+                            .Concat(s.DataSource.Select(p => s.YAxis == _id ? p.Y : null)))
+                        .Where(v => v is double || v is int).Select(Convert.ToDouble).Where(double.IsFinite).ToList();
+                    _dataRange = new AxisDataRange();
+                    if (values.Count > 0)
+                        _dataRange.SetAbsolute(values.Min(), values.Max());
+                }
+                return _dataRange;
+            }
+        }
 
         public List<string> LabelValues { get; set; }
 
@@ -53,7 +78,6 @@ namespace BelneLia.Visualisation.Controls.Plot
         }
     }
 
-    // The stand-in does not range the axes from the data: the range is what was last set.
     public class AxisDataRange
     {
         public AxisDataRange()

@@ -66,11 +66,9 @@ namespace BelneLia.Visualisation.Controls.Plot
         protected override void OnMouseRightButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseRightButtonUp(e);
-            var click = new PlotClickEventArgs(e.GetPosition(this));
             var args = new GetActionsEventArgs<PlotClickEventArgs>();
             var print = new ActionMenu<PlotClickEventArgs>("Print", "print", null);
             print.Subitems.Add(new ActionMenu<PlotClickEventArgs>("Print plot", "printPlot", PrintPlot));
-            args.Actions.Add(new ActionMenu<PlotClickEventArgs>("Copy", "copy", CopyPlot));
             args.Actions.Add(print);
             args.Actions.Add(new ActionMenu<PlotClickEventArgs>("Reset zoom", "resetZoom", ResetZoom));
             GetContextActions?.Invoke(this, args);
@@ -79,35 +77,28 @@ namespace BelneLia.Visualisation.Controls.Plot
             foreach (ActionMenu<PlotClickEventArgs> action in args.Actions)
             {
                 if (action != null)
-                    menu.Items.Add(CreateMenuItem(action, click));
+                    menu.Items.Add(CreateMenuItem(action));
             }
             menu.IsOpen = menu.Items.Count > 0;
             e.Handled = true;
         }
 
-        private MenuItem CreateMenuItem(ActionMenu<PlotClickEventArgs> action, PlotClickEventArgs click)
+        private MenuItem CreateMenuItem(ActionMenu<PlotClickEventArgs> action)
         {
             var item = new MenuItem { Header = action.Caption };
             foreach (ActionMenu<PlotClickEventArgs> subitem in action.Subitems)
             {
-                item.Items.Add(CreateMenuItem(subitem, click));
+                item.Items.Add(CreateMenuItem(subitem));
             }
             if (action.Handler != null)
             {
                 item.Click += (sender, e) =>
                 {
                     e.Handled = true;
-                    action.Handler(this, new DoActionEventArgs<PlotClickEventArgs>(click));
+                    action.Handler(this, new DoActionEventArgs<PlotClickEventArgs>());
                 };
             }
             return item;
-        }
-
-        private void CopyPlot(object sender, DoActionEventArgs<PlotClickEventArgs> e)
-        {
-            var bitmap = RenderPlotToBitmap((int)ActualWidth, (int)ActualHeight);
-            if (bitmap != null)
-                Clipboard.SetImage(bitmap);
         }
 
         private void PrintPlot(object sender, DoActionEventArgs<PlotClickEventArgs> e)
@@ -160,12 +151,6 @@ namespace BelneLia.Visualisation.Controls.Plot
 
     public class PlotClickEventArgs : EventArgs
     {
-        public PlotClickEventArgs(Point position)
-        {
-            Position = position;
-        }
-
-        public Point Position { get; }
     }
 
     public class PlotZoomEventArgs : EventArgs

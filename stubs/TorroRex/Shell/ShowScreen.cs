@@ -20,17 +20,17 @@ namespace BelneLia.Visualisation.CommonShell.Infrastructure
 
     public class ShowScreenEventArgs : EventArgs
     {
+        private ShowScreenOptions options;
+
         public string ScreenFactoryKey { get; set; }
 
         public ScreenSubject ScreenSubject { get; set; }
 
         public bool ForceRedisplay { get; set; }
 
-        public ShowScreenOptions Options { get; private set; }
-
         public void ApplyShowScreenOptions(ShowScreenOptions options)
         {
-            Options = options;
+            this.options = options;
         }
     }
 

@@ -28,6 +28,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         private bool isDirty;
 
+        private object dataObject;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public string Type { get; set; }
@@ -39,8 +41,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         public IValvariaViewModel Parent { get; set; }
-
-        public object DataObject { get; private set; }
 
         public bool IsDirty
         {
@@ -82,7 +82,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         public void SetDataObject(object dataObject)
         {
-            DataObject = dataObject;
+            this.dataObject = dataObject;
         }
 
         public void RunCommand(string commandname)
@@ -110,6 +110,12 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
     public class VALVARIAViewModelCommand
     {
+        public VALVARIAViewModelCommand(string name)
+        {
+            Name = name;
+            Output = new VALVARIACommandComplexResult();
+        }
+
         public string Name { get; private set; }
 
         public VALVARIACommandComplexResult Output { get; private set; }

@@ -12,9 +12,6 @@ namespace BelneLia.TorroRex.Utility
 {
     public static class VALVARIAUtility
     {
-        // The host registers the cut-crudes view model of a PIMS branch under this name followed by the branch.
-        public const string CutCrudesViewModelName = "VALVARIACutCrudesViewModel";
-
         private static readonly Regex DataIndexPattern = new Regex(@"^\[(\d+)\]$");
 
         private static readonly Regex PrintfPattern = new Regex(@"^%([-+0]*)(\d*)(?:\.(\d+))?([fFeEgGdi])$");
@@ -41,7 +38,7 @@ namespace BelneLia.TorroRex.Utility
 
         public static string GetPropertyValueFormat(IValvariaProperty property)
         {
-            return "%.4f";
+            return string.IsNullOrEmpty(property.ValueFormat) ? "%.4f" : property.ValueFormat;
         }
 
         public static object GetFormatDisplayValue(double value, string format)
@@ -102,7 +99,8 @@ namespace BelneLia.TorroRex.Utility
 
         public static IValvariaViewModel FindCutCrudesViewModel(IUnityContainer container, string pimsBranch)
         {
-            string name = CutCrudesViewModelName + pimsBranch;
+            // The host registers the cut-crudes view model of a PIMS branch under this name followed by the branch.
+            string name = "VALVARIACutCrudesViewModel" + pimsBranch;
             if (container == null || !container.IsRegistered<IValvariaViewModel>(name))
             {
                 return null;
