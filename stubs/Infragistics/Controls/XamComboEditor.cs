@@ -1,36 +1,31 @@
 // Stand-in for Infragistics' XamComboEditor and its SelectionChangedEventArgs
-// (Infragistics.Controls.Editors). The module reads SelectedItems and listens to SelectionChanged,
-// which is raised whenever SelectedItems changes.
+// (Infragistics.Controls.Editors): a ListBox of its ItemsSource, picking one item, or several when
+// AllowMultipleSelection is set. The module reads SelectedItems and listens to SelectionChanged,
+// which is raised whenever the selection changes.
 using System;
-using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
 namespace Infragistics.Controls.Editors
 {
-    public class XamComboEditor : Control
+    public class XamComboEditor : ListBox
     {
-        private readonly ObservableCollection<object> _selectedItems = new ObservableCollection<object>();
-
-        public XamComboEditor()
+        public bool AllowMultipleSelection
         {
-            _selectedItems.CollectionChanged += (sender, e) =>
+            get { return SelectionMode == SelectionMode.Multiple; }
+            set { SelectionMode = value ? SelectionMode.Multiple : SelectionMode.Single; }
+        }
+
+        public new event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        protected override void OnSelectionChanged(System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            EventHandler<SelectionChangedEventArgs> handler = SelectionChanged;
+            if (handler != null)
             {
-                EventHandler<SelectionChangedEventArgs> handler = SelectionChanged;
-                if (handler != null)
-                {
-                    handler(this, new SelectionChangedEventArgs());
-                }
-            };
+                handler(this, new SelectionChangedEventArgs());
+            }
         }
-
-        public bool AllowMultipleSelection { get; set; }
-
-        public ObservableCollection<object> SelectedItems
-        {
-            get { return _selectedItems; }
-        }
-
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
     }
 
     public class SelectionChangedEventArgs : EventArgs
