@@ -1,6 +1,7 @@
 // Stand-in for Infragistics' XamRibbon, RibbonTabItem and RibbonGroup (Infragistics.Windows.Ribbon).
 // The ribbon is a TabControl whose tabs hold their groups, and a group is an ItemsControl of tools,
 // so every tool named in a ribbon's XAML sits in the ribbon's logical tree.
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
@@ -32,9 +33,36 @@ namespace Infragistics.Windows.Ribbon
         }
     }
 
-    /// <summary>A captioned group of tools; the tools are its items (the XAML content).</summary>
+    /// <summary>
+    /// A captioned group of tools; the tools are its items (the XAML content). An editor tool
+    /// (ComboEditorTool, TextEditorTool) with a Caption is shown in a GroupBox headed by it, as the
+    /// editor has no place of its own for the text.
+    /// </summary>
     public class RibbonGroup : ItemsControl
     {
         public string Caption { get; set; }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return EditorCaption(item) == null;
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new GroupBox();
+        }
+
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            ((GroupBox)element).Header = EditorCaption(item);
+        }
+
+        private static string EditorCaption(object item)
+        {
+            ComboEditorTool combo = item as ComboEditorTool;
+            TextEditorTool text = item as TextEditorTool;
+            return combo != null ? combo.Caption : text != null ? text.Caption : null;
+        }
     }
 }
