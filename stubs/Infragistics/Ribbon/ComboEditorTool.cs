@@ -1,8 +1,8 @@
 // Stand-in for Infragistics' ComboEditorTool (Infragistics.Windows.Ribbon): a ComboBox whose Value
-// is the selected item. Value is ValueEditor.ValueProperty (shared through AddOwner, as the ribbons'
-// code-behind looks its binding up by that property). Picking an item sets Value; a Value that is one
-// of the items selects it (also once the items arrive). ValueChanged and SelectedItemChanged are
-// raised as routed events.
+// is the selected item, or the item's value at ValuePath when that is set. Value is
+// ValueEditor.ValueProperty (shared through AddOwner, as the ribbons' code-behind looks its binding up
+// by that property). Picking an item sets Value; a Value that is one of the items selects it (also
+// once the items arrive). ValueChanged and SelectedItemChanged are raised as routed events.
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,6 +23,13 @@ namespace Infragistics.Windows.Ribbon
             "SelectedItemChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<object>), typeof(ComboEditorTool));
 
         public string Caption { get; set; }
+
+        /// <summary>The path into an item of the value a pick gives Value (ComboBox.SelectedValuePath).</summary>
+        public string ValuePath
+        {
+            get { return SelectedValuePath; }
+            set { SelectedValuePath = value; }
+        }
 
         public object Value
         {
@@ -48,7 +55,7 @@ namespace Infragistics.Windows.Ribbon
             object oldItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
             if (SelectedItem != null)
             {
-                SetCurrentValue(ValueProperty, SelectedItem);
+                SetCurrentValue(ValueProperty, SelectedValue);
             }
             RaiseEvent(new RoutedPropertyChangedEventArgs<object>(oldItem, SelectedItem, SelectedItemChangedEvent));
         }
