@@ -2397,6 +2397,8 @@ namespace BelneLia.TorroRex.PlotScreen
                 AssayBranchName = newMapping.BranchName;
             }
             IsSharpSeparation = newMapping.IsSharpSeparation;
+            SetSelectTowerVisivility();
+            OnPropertyChanged("IsBasisAvailable");
             _availableCutTagList = new List<string>();
             newMapping.CutMap.Items.ToList().ForEach(x =>
             {
