@@ -53,10 +53,6 @@ namespace BelneLia.TorroRex.PlotScreen
     /// </summary>
     private void HandleAssayChangedEvent(VALVARIAAssayChangeEventArgs args)
     {
-      if (ViewModel == null || ViewModel.CurrentAssay == null || args.AssaysID == null)
-      {
-        return;
-      }
       switch (args.ChangedType)
       {
         case VALVARIAAssayChangedType.Modified:

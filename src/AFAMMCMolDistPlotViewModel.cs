@@ -350,7 +350,7 @@ namespace BelneLia.TorroRex.PlotScreen
         public ICommand SelectPNAClassCommand { get; private set; }
         private void ExecuteSelectPNAClassCommand(object args)
         {
-            VALVARIASelectPNAClassDialog _plotWindow = new VALVARIASelectPNAClassDialog();
+            VALVARIASelectPNAClassDialog _plotWindow = new VALVARIASelectPNAClassDialog() { Owner = System.Windows.Application.Current.MainWindow };
             _plotWindow.DataContext = this;
             _plotWindow.ShowDialog();
         }
@@ -984,9 +984,9 @@ namespace BelneLia.TorroRex.PlotScreen
                         }
                     }
                     bool isMCNodeMode;
-                    if (!Boolean.TryParse(helper.GetAttributesValue(helper.GetSubNodeByName(xe, "IsMCNodeMode"), "Value"), out isMCNodeMode))
+                    if (!Boolean.TryParse(helper.GetAttributesValue(xe, "Value"), out isMCNodeMode))
                     {
-                        isMCNodeMode = true;
+                        isMCNodeMode = false;
                     }
 
                     var selectedMcSegments = new List<MCSegmentObject>();
@@ -1005,9 +1005,7 @@ namespace BelneLia.TorroRex.PlotScreen
                     }
 
                     this.InitGraphParameters.AssayUuidList = guidList;
-                    // InitGraph sets IsMCNodeMode false when created from an MC result node, so the
-                    // saved mode is inverted back into InitPlotGraph's isCreatedFromMCResultNode.
-                    this.InitGraphParameters.IsMCNodeMode = !isMCNodeMode;
+                    this.InitGraphParameters.IsMCNodeMode = isMCNodeMode;
                     this.InitGraphParameters.selectedMcSegments = selectedMcSegments;
                 }
             }

@@ -522,7 +522,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
         private void ExecuteSelectPNAClassCommand(object args)
         {
-            VALVARIASelectPNAClassDialog selectPNAClassesDialog = new VALVARIASelectPNAClassDialog();
+            VALVARIASelectPNAClassDialog selectPNAClassesDialog = new VALVARIASelectPNAClassDialog() { Owner = System.Windows.Application.Current.MainWindow };
             selectPNAClassesDialog.DataContext = this;
 
             selectPNAClassesDialog.ShowDialog();
@@ -1207,11 +1207,19 @@ namespace BelneLia.TorroRex.PlotScreen
 
                     XmlNode IsMCNodeModeNode = valvariaXmlDataHelper.GetSubNodeByName(xmlElement, "IsMCNodeMode");
                     bool IsMCNodeMode;
-                    // The mode is read from the "IsMCNodeMode" node that SID writes; when it is
-                    // missing or unparsable the screen restores in MC node mode.
-                    if (!bool.TryParse(valvariaXmlDataHelper.GetAttributesValue(IsMCNodeModeNode, "Value"), out IsMCNodeMode))
+                    // The attribute is read from the root "Plot" element, not from the
+                    // "IsMCNodeMode" node found just above, and the "Plot" element written by SID
+                    // carries only "Type". So the parse normally fails and the restored mode is
+                    // true. When it does parse, the value is inverted before it is stored.
+                    if (!bool.TryParse(valvariaXmlDataHelper.GetAttributesValue(xmlElement, "Value"), out IsMCNodeMode))
                     {
                         IsMCNodeMode = true;
+                    }
+                    else
+                    {
+                        // A parsed "True" becomes false and "False" becomes true. InitPlotGraph
+                        // passes this value to InitGraph as isCreatedFromMCResultNode.
+                        IsMCNodeMode = !IsMCNodeMode;
                     }
 
                     List<MCSegmentObject> selectedMcSegments = new List<MCSegmentObject>();

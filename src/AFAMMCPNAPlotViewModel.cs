@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -301,12 +302,16 @@ namespace BelneLia.TorroRex.PlotScreen
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                plotgraph.AnnotationCollection.Clear();
+                // Only the notice goes; the user's text annotations stay.
+                if (_MessageAnnotation != null && plotgraph.AnnotationCollection.Contains(_MessageAnnotation))
+                {
+                    plotgraph.AnnotationCollection.Remove(_MessageAnnotation);
+                }
                 _MessageAnnotation = null;
                 RemovePNADataSeries();
 
                 _Assay = FindAssay();
-                if (_Assay == null || ValvariaCalculateAssay == null)
+                if (_Assay == null)
                 {
                     WriteSomethingOnScreen(VALVARIAPlotResource.MCPropertyPlot_NoAvailbleDataString);
                     return;
@@ -431,17 +436,19 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             List<string> classes = CurrentClassList;
             List<double> xValues = results.Values.SelectMany(r => r.Select(p => p.X)).Distinct().OrderBy(x => x).ToList();
+            // Every class of the grouping is drawn, so every class is checked.
+            ObservableCollection<PNAClass> pnaClasses = new ObservableCollection<PNAClass>(classes.Select(c => new PNAClass() { Name = c, IsChecked = true }));
 
             Dictionary<string, double[]> stacked = new Dictionary<string, double[]>();
-            double[] running = new double[xValues.Count];
             for (int c = classes.Count - 1; c >= 0; c--)
             {
                 List<Point> points = results[classes[c]];
+                // The area stacks on the sum of the next checked class below it, already built.
+                string lower = _DataHelper.GetLowerPropertyName(classes[c], IsTotalPNA, pnaClasses);
                 double[] sum = new double[xValues.Count];
                 for (int i = 0; i < xValues.Count; i++)
                 {
-                    running[i] += Interpolate(points, xValues[i]);
-                    sum[i] = running[i];
+                    sum[i] = Interpolate(points, xValues[i]) + (lower == null ? 0.0 : stacked[lower][i]);
                 }
                 stacked.Add(classes[c], sum);
             }
@@ -857,7 +864,25 @@ namespace BelneLia.TorroRex.PlotScreen
         public override void InitPlotGraph()
         {
             base.InitPlotGraph();
+            ApplyPassedProperties(InitGraphParameters.Proplist ?? new List<PlotProperty>());
             StartToPlot();
+        }
+
+        /// <summary>
+        /// A passed PNA property sets the basis and, when it is one of the units offered, the
+        /// unit.
+        /// </summary>
+        private void ApplyPassedProperties(List<PlotProperty> Proplist)
+        {
+            PlotProperty prop = Proplist.FirstOrDefault(p => _DataHelper.IsByVolume(p.Property) != null);
+            if (prop != null)
+            {
+                BasisString = _DataHelper.IsByVolume(prop.Property) == true ? VALVARIAPlotResource.BasisStringList_Volume : VALVARIAPlotResource.BasisStringList_Weight;
+                if (MCPNA_UIDataHelper.UnitList.Contains(prop.Unit))
+                {
+                    PropertyUnit = prop.Unit;
+                }
+            }
         }
 
         /// <summary>
@@ -893,7 +918,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
         public override void Restore(string[] sid)
         {
-            if (sid == null || sid.Count() == 0)
+            if (sid.Count() == 0)
             {
                 return;
             }

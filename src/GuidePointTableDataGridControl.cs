@@ -92,6 +92,7 @@ namespace BelneLia.TorroRex.PlotScreen
             // The table must be built before the property groups are read from the same view
             // model.
             gpTableViewModel.BuildData();
+            MainGrid.SetBinding(GridControl.DataSourceProperty, new System.Windows.Data.Binding { Path = new PropertyPath("Table"), Source = gpTableViewModel });
 
             // The unit control may be absent or of another type, in which case no groups are
             // assigned.

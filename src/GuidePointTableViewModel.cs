@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
-using System.Windows;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
@@ -14,33 +14,22 @@ namespace BelneLia.TorroRex.PlotScreen
     /// <summary>
     /// View model of the guide point table of a property-profile plot: the points (temperature,
     /// property value) one assay's curve is to be matched to. Columns are assay, group, property,
-    /// temperature (in the case's temperature unit) and value (in the property's unit); the last
-    /// row is a blank row for a new point.
+    /// temperature (in the case's temperature unit) and value (in the property's unit); the table
+    /// starts with a blank row for a new point.
     /// </summary>
-    public class GuidePointTableViewModel : VALVARIABasicViewModel
+    public class GuidePointTableViewModel : VALVARIABasicViewModel, INotifyPropertyChanged
     {
-        private const int TemperatureColumn = 3;
-        private const int ValueColumn = 4;
-
         private readonly IUnityContainer _Container;
         private readonly VALVARIAPropertyProfileViewModel _PlotViewModel;
-        private readonly IValvariaAssay _Assay;
-        private List<Point> _GuidePoints;
-        /// <summary>
-        /// The table BuildData built last, over the records of _RawData.
-        /// </summary>
         private DataTable _Table;
         private VALVARIADataCollection _RawData = new VALVARIADataCollection();
 
-        /// <summary>
-        /// guidePoints hold temperature as X and value as Y, in the units the plot shows.
-        /// </summary>
-        public GuidePointTableViewModel(IUnityContainer container, VALVARIAPropertyProfileViewModel plotViewModel, IValvariaAssay assay, List<Point> guidePoints)
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public GuidePointTableViewModel(IUnityContainer container, VALVARIAPropertyProfileViewModel plotViewModel)
         {
             _Container = container;
             _PlotViewModel = plotViewModel;
-            _Assay = assay;
-            _GuidePoints = guidePoints != null ? guidePoints.ToList() : new List<Point>();
         }
 
         #region Properties
@@ -56,28 +45,15 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         /// <summary>
-        /// The points as the table holds them now; rows whose temperature or value is not a number
-        /// (the blank row among them) are left out.
+        /// The grid's data source, rebuilt by BuildData.
         /// </summary>
-        public List<Point> GuidePoints
+        public DataTable Table
         {
-            get
+            get { return _Table; }
+            private set
             {
-                List<Point> points = new List<Point>();
-                foreach (VALVARIADataRecord record in _RawData.DataRecords)
-                {
-                    double temperature;
-                    double value;
-                    if (record.DataColumns.Count > ValueColumn
-                        && record.DataColumns[TemperatureColumn] != null
-                        && record.DataColumns[ValueColumn] != null
-                        && Double.TryParse(record.DataColumns[TemperatureColumn].ToString(), out temperature)
-                        && Double.TryParse(record.DataColumns[ValueColumn].ToString(), out value))
-                    {
-                        points.Add(new Point(temperature, value));
-                    }
-                }
-                return points;
+                _Table = value;
+                OnPropertyChanged("Table");
             }
         }
 
@@ -87,12 +63,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
         public override void BuildData()
         {
-            if (_Table != null)
-            {
-                // A rebuild starts from what the table holds now.
-                _GuidePoints = GuidePoints;
-            }
-            _Table = BuildBindingData();
+            Table = BuildBindingData();
         }
 
         /// <summary>
@@ -108,10 +79,6 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             BindingDataTable dataTable = new BindingDataTable(CreateBindingFields());
             _RawData.Clear();
-            foreach (Point point in _GuidePoints)
-            {
-                _RawData.DataRecords.Add(CreateRecord(point.X, point.Y));
-            }
             _RawData.DataRecords.Add(CreateRecord(null, null));
             dataTable.ItemsSource = _RawData.DataRecords;
             return dataTable;
@@ -126,7 +93,8 @@ namespace BelneLia.TorroRex.PlotScreen
                 DataType = VALVARIADataColumnType.DataValue,
                 UnitTable = UnitTable,
             };
-            record.DataColumns.Add(_Assay != null ? _Assay.Name : string.Empty);
+            // No assay is passed in, so the assay cell stays empty.
+            record.DataColumns.Add(string.Empty);
             record.DataColumns.Add(property != null ? property.Group : string.Empty);
             record.DataColumns.Add(property != null ? property.Property : string.Empty);
             record.DataColumns.Add(temperature);
@@ -159,6 +127,18 @@ namespace BelneLia.TorroRex.PlotScreen
                 CanSorting = false,
                 BindingMode = mode
             };
+        }
+
+        #endregion
+
+        #region Implement INotifyPropertyChanged
+
+        private void OnPropertyChanged(string property)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(property));
+            }
         }
 
         #endregion

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Windows;
-using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Infragistics.Windows.Ribbon;
@@ -69,24 +68,14 @@ namespace BelneLia.TorroRex.PlotScreen
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, threadStart);
         }
 
-        /// <summary>
-        /// Return commits the typed limit to the view model; the key is marked handled so the
-        /// ribbon does not act on it.
-        /// </summary>
         private void Enter_KeyDown(object sender, KeyEventArgs e)
         {
             TextEditorTool tool = sender as TextEditorTool;
-            if (tool == null || e.Key != Key.Return)
+            if (e.Key == Key.Return)
             {
-                return;
+                tool.Focus();
+                e.Handled = true;
             }
-            BindingExpression binding = tool.GetBindingExpression(Infragistics.Windows.Editors.ValueEditor.ValueProperty);
-            if (binding != null)
-            {
-                binding.UpdateSource();
-            }
-            tool.Focus();
-            e.Handled = true;
         }
     }
 }

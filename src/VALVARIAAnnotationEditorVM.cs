@@ -13,8 +13,8 @@ namespace BelneLia.TorroRex.PlotScreen
     /// <summary>
     /// View model of the annotation editor. It adds the user's text to the plot as a text
     /// annotation whose child is a PlotTextBox drawn in the chosen font, and, once hooked to the
-    /// plot control, lets the user select such a text (click), edit it (double-click), rotate it
-    /// (right-click) or delete it (Delete key while selected).
+    /// plot control, lets the user select such a text (click), edit it (double-click) or rotate
+    /// it (right-click).
     /// </summary>
     public class VALVARIAAnnotationEditorVM : INotifyPropertyChanged
     {
@@ -41,6 +41,7 @@ namespace BelneLia.TorroRex.PlotScreen
         private bool _IsOKEnable = true;
         private bool _IsReady = false;
         private bool _IsHooked = false;
+        private PlotTextAndFont _PTAF = new PlotTextAndFont();
         private PlotTextBox _EditingTextBox;
         private PlotTextBox _SelectedTextBox;
         private PlotTextBoxAdorner _SelectionAdorner;
@@ -58,7 +59,11 @@ namespace BelneLia.TorroRex.PlotScreen
         /// <summary>
         /// The text and font the editor shows and hands back on OK.
         /// </summary>
-        public PlotTextAndFont PTAF { get; set; } = new PlotTextAndFont();
+        public PlotTextAndFont PTAF
+        {
+            get { return _PTAF; }
+            set { _PTAF = value; }
+        }
 
         /// <summary>
         /// True while an existing annotation is being edited, false when a new one is added.
@@ -128,7 +133,6 @@ namespace BelneLia.TorroRex.PlotScreen
 
             _plotctrl.PreviewMouseLeftButtonDown += plotctrl_PreviewMouseLeftButtonDown;
             _plotctrl.PreviewMouseRightButtonDown += plotctrl_PreviewMouseRightButtonDown;
-            _plotctrl.PreviewKeyDown += plotctrl_PreviewKeyDown;
             _IsHooked = true;
         }
 
@@ -140,7 +144,6 @@ namespace BelneLia.TorroRex.PlotScreen
             }
             _plotctrl.PreviewMouseLeftButtonDown -= plotctrl_PreviewMouseLeftButtonDown;
             _plotctrl.PreviewMouseRightButtonDown -= plotctrl_PreviewMouseRightButtonDown;
-            _plotctrl.PreviewKeyDown -= plotctrl_PreviewKeyDown;
             ClearSelection();
             _IsHooked = false;
         }
@@ -195,17 +198,6 @@ namespace BelneLia.TorroRex.PlotScreen
             e.Handled = true;
         }
 
-        private void plotctrl_PreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            if (!IsReady || _SelectedTextBox == null || e.Key != Key.Delete)
-            {
-                return;
-            }
-
-            RemoveAnnotation(_SelectedTextBox);
-            e.Handled = true;
-        }
-
         /// <summary>
         /// Walks up from the clicked element to a PlotTextBox the user added (tagged UserTextTag).
         /// Texts the plots place themselves (cut names, "no data" notices) are not offered.
@@ -226,23 +218,6 @@ namespace BelneLia.TorroRex.PlotScreen
             return ptb;
         }
 
-        private SeriesTagObject FindOwnerTag(IGraphAnnotation annotation)
-        {
-            if (_plotgraph == null || _plotgraph.DataSeriesCollection == null)
-            {
-                return null;
-            }
-            foreach (IDataSeries ds in _plotgraph.DataSeriesCollection)
-            {
-                SeriesTagObject tag = ds.Tag as SeriesTagObject;
-                if (tag != null && tag.annotationList != null && tag.annotationList.Contains(annotation))
-                {
-                    return tag;
-                }
-            }
-            return null;
-        }
-
         private void Select(PlotTextBox ptb)
         {
             if (_SelectedTextBox == ptb)
@@ -257,7 +232,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 _SelectionAdorner = new PlotTextBoxAdorner(ptb);
                 layer.Add(_SelectionAdorner);
             }
-            _plotctrl.Focus();
         }
 
         private void ClearSelection()
@@ -296,22 +270,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 IsEditMode = false;
                 _EditingTextBox = null;
             }
-        }
-
-        private void RemoveAnnotation(PlotTextBox ptb)
-        {
-            ClearSelection();
-            IGraphAnnotation annotation = ptb.annotation;
-            SeriesTagObject tag = FindOwnerTag(annotation);
-            if (tag != null)
-            {
-                tag.annotationList.Remove(annotation);
-            }
-            if (_plotgraph.AnnotationCollection.Contains(annotation))
-            {
-                _plotgraph.AnnotationCollection.Remove(annotation);
-            }
-            PlotRefresh();
         }
 
         #endregion

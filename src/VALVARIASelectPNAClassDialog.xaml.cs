@@ -17,16 +17,6 @@ namespace BelneLia.TorroRex.PlotScreen
         public VALVARIASelectPNAClassDialog()
         {
             InitializeComponent();
-            // The plots open it without an owner; the shown main window centres it.
-            Window mainWindow = Application.Current != null ? Application.Current.MainWindow : null;
-            if (mainWindow != null && mainWindow != this && mainWindow.IsVisible)
-            {
-                this.Owner = mainWindow;
-            }
-            else
-            {
-                this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            }
             this.DataContextChanged += VALVARIASelectPNAClassDialog_DataContextChanged;
         }
 
