@@ -303,10 +303,7 @@ namespace BelneLia.TorroRex.PlotScreen
             try
             {
                 // Only the notice goes; the user's text annotations stay.
-                if (_MessageAnnotation != null && plotgraph.AnnotationCollection.Contains(_MessageAnnotation))
-                {
-                    plotgraph.AnnotationCollection.Remove(_MessageAnnotation);
-                }
+                plotgraph.AnnotationCollection.Remove(_MessageAnnotation);
                 _MessageAnnotation = null;
                 RemovePNADataSeries();
 
@@ -864,16 +861,17 @@ namespace BelneLia.TorroRex.PlotScreen
         public override void InitPlotGraph()
         {
             base.InitPlotGraph();
-            ApplyPassedProperties(InitGraphParameters.Proplist ?? new List<PlotProperty>());
+            ApplyPassedProperties(InitGraphParameters.Proplist);
             StartToPlot();
         }
 
         /// <summary>
         /// A passed PNA property sets the basis and, when it is one of the units offered, the
-        /// unit.
+        /// unit. A restored plot has no passed properties.
         /// </summary>
         private void ApplyPassedProperties(List<PlotProperty> Proplist)
         {
+            if (Proplist == null) return;
             PlotProperty prop = Proplist.FirstOrDefault(p => _DataHelper.IsByVolume(p.Property) != null);
             if (prop != null)
             {
