@@ -86,6 +86,26 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
         }
 
+        // The host closes a screen through this: Closing is raised and, unless a handler cancels it, OnClosed. Returns
+        // whether the screen closed.
+        public bool Close()
+        {
+            CancelEventArgs args = new CancelEventArgs();
+            EventHandler<CancelEventArgs> closing = Closing;
+            if (closing != null)
+            {
+                closing(this, args);
+            }
+
+            if (args.Cancel)
+            {
+                return false;
+            }
+
+            OnClosed(EventArgs.Empty);
+            return true;
+        }
+
         protected virtual void OnClosed(EventArgs args)
         {
             EventHandler closed = Closed;
