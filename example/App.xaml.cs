@@ -45,9 +45,10 @@ namespace PlotScreenExample
             {
                 CurrentCase = new ValvariaCase { CurrentUnits = new ValvariaUnitSet(unitTable), PIMSTables = new ValvariaPIMSTables() }
             });
-            // The cut crudes view model of the current PIMS branch, which the cut quality plot asks for its preview
-            // results: the host's calculates them with its engine; here a plain view model whose commands do nothing.
-            container.RegisterInstance<IValvariaViewModel>(VALVARIAUtility.CutCrudesViewModelName + options.CurrentPimsBranch, new VALVARIABasicViewModel());
+            // The cut crudes view model of the current PIMS branch, registered under that name followed by the branch,
+            // which the cut quality plot asks for its preview results: the host's calculates them with its engine; here a
+            // plain view model whose commands do nothing.
+            container.RegisterInstance<IValvariaViewModel>("VALVARIACutCrudesViewModel" + options.CurrentPimsBranch, new VALVARIABasicViewModel());
             VALVARIAGlobalObjectAccessor.Instance.UnityContainer = container;
 
             container.Resolve<Module>().Initialize();

@@ -44,6 +44,12 @@ namespace BelneLia.TorroRex.Infrastructure
             get { return null; }
         }
 
+        // None: values show in the host's default format.
+        public string ValueFormat
+        {
+            get { return null; }
+        }
+
         public string Method
         {
             get { return string.Empty; }
