@@ -25,6 +25,11 @@ namespace PlotScreenExample
         /// </summary>
         private static readonly string[] HostCommands = { "SelectAssayCommand", "DefineCutCommand", "AddCutsCommand", "ModifyTemperatureCommand", "SelectPNAClassCommand" };
 
+        /// <summary>
+        /// The screen's commands behind the host's zoom control; each gets a button.
+        /// </summary>
+        private static readonly string[] ZoomCommands = { "ZoomInCommand", "ZoomOutCommand" };
+
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
@@ -85,6 +90,12 @@ namespace PlotScreenExample
                     button.SetBinding(Button.CommandProperty, new Binding(name) { Source = subject.ViewModel });
                     commands.Items.Add(button);
                 }
+            }
+            foreach (string name in ZoomCommands)
+            {
+                Button button = new Button { Content = name.Substring(0, name.Length - "Command".Length) };
+                button.SetBinding(Button.CommandProperty, new Binding(name) { Source = screen });
+                commands.Items.Add(button);
             }
 
             DockPanel panel = new DockPanel();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -53,33 +52,6 @@ namespace BelneLia.TorroRex.PlotScreen
             this.Type = "AFAMMCPNAPlotViewModel";
             this.plottype = PlotType.MCPNAPlot;
             this.InitBasicGraph();
-            // The ribbon binds the scale boxes under these names; the base raises its own names.
-            this.PropertyChanged += AFAMMCPNAPlotViewModel_PropertyChanged;
-        }
-
-        private void AFAMMCPNAPlotViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            switch (e.PropertyName)
-            {
-                case "xmin":
-                    OnPropertyChanged("XMin");
-                    break;
-                case "xmax":
-                    OnPropertyChanged("XMax");
-                    break;
-                case "ymin":
-                    OnPropertyChanged("YMin");
-                    break;
-                case "ymax":
-                    OnPropertyChanged("YMax");
-                    break;
-                case "IsXAutoScale":
-                    OnPropertyChanged("AutoScaleX");
-                    break;
-                case "IsYAutoScale":
-                    OnPropertyChanged("AutoScaleY");
-                    break;
-            }
         }
 
         #region Properties
@@ -179,42 +151,6 @@ namespace BelneLia.TorroRex.PlotScreen
             }
         }
 
-        public double XMin
-        {
-            get { return xmin; }
-            set { xmin = value; }
-        }
-
-        public double XMax
-        {
-            get { return xmax; }
-            set { xmax = value; }
-        }
-
-        public double YMin
-        {
-            get { return ymin; }
-            set { ymin = value; }
-        }
-
-        public double YMax
-        {
-            get { return ymax; }
-            set { ymax = value; }
-        }
-
-        public bool AutoScaleX
-        {
-            get { return IsXAutoScale; }
-            set { IsXAutoScale = value; }
-        }
-
-        public bool AutoScaleY
-        {
-            get { return IsYAutoScale; }
-            set { IsYAutoScale = value; }
-        }
-
         /// <summary>
         /// True while the plot is shown in an open screen.
         /// </summary>
@@ -227,7 +163,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             get
             {
-                if (_valvariaCalculateAssay == null && Container != null)
+                if (_valvariaCalculateAssay == null)
                 {
                     _valvariaCalculateAssay = Container.Resolve<IValvariaCalculateAssay>();
                 }
@@ -770,10 +706,6 @@ namespace BelneLia.TorroRex.PlotScreen
         /// </summary>
         public void WriteSomethingOnScreen(string text)
         {
-            if (plotgraph == null)
-            {
-                return;
-            }
             if (_MessageAnnotation != null && plotgraph.AnnotationCollection.Contains(_MessageAnnotation))
             {
                 plotgraph.AnnotationCollection.Remove(_MessageAnnotation);

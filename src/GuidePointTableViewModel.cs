@@ -79,12 +79,12 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             BindingDataTable dataTable = new BindingDataTable(CreateBindingFields());
             _RawData.Clear();
-            _RawData.DataRecords.Add(CreateRecord(null, null));
+            _RawData.DataRecords.Add(CreateRecord());
             dataTable.ItemsSource = _RawData.DataRecords;
             return dataTable;
         }
 
-        private VALVARIADataRecord CreateRecord(object temperature, object value)
+        private VALVARIADataRecord CreateRecord()
         {
             PlotProperty property = _PlotViewModel.GetSelectedProperty(0, 0);
             VALVARIADataRecord record = new VALVARIADataRecord();
@@ -97,8 +97,8 @@ namespace BelneLia.TorroRex.PlotScreen
             record.DataColumns.Add(string.Empty);
             record.DataColumns.Add(property != null ? property.Group : string.Empty);
             record.DataColumns.Add(property != null ? property.Property : string.Empty);
-            record.DataColumns.Add(temperature);
-            record.DataColumns.Add(value);
+            record.DataColumns.Add(null);
+            record.DataColumns.Add(null);
             return record;
         }
 

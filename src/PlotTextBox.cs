@@ -14,6 +14,8 @@ namespace BelneLia.TorroRex.PlotScreen
     /// </summary>
     public class PlotTextBox : TextBox
     {
+        private readonly RotateTransform _RT = new RotateTransform(0.0);
+
         public PlotTextBox()
         {
             this.IsReadOnly = true;
@@ -32,6 +34,9 @@ namespace BelneLia.TorroRex.PlotScreen
         /// The annotation's content is given this same instance as its render transform, so
         /// changing Angle turns the content.
         /// </summary>
-        public RotateTransform RT { get; } = new RotateTransform(0.0);
+        public RotateTransform RT
+        {
+            get { return _RT; }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace BelneLia.TorroRex.PlotScreen
     {
         /// <summary>
         /// Each Add Text builds a new view model for the same plot control. Only one of them
-        /// handles the plot's mouse and key events: the one last made ready. A pending one (its
+        /// handles the plot's mouse events: the one last made ready. A pending one (its
         /// dialog still open, or cancelled) replaces a pending one before it.
         /// </summary>
         private class EditorRegistry

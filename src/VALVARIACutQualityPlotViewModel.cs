@@ -603,9 +603,6 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             //each tower has different distillation defs, update needed every time it changes.
             _selectedTowerItem = towername;
-            // The list object is cleared and then replaced, so a reference captured earlier ends
-            // up empty.
-            this.AvailableCutTagList.Clear();
             AvailableCutTagList = GetProductTagList();
         }
 
