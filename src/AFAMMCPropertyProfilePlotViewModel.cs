@@ -74,7 +74,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 this.IsDirty = true;
                 // A regression update for the plotted assay redraws now if the control is loaded.
                 // For any other assay only the list of qualifying assays is refreshed.
-                if (args.AssayIDLst.Contains(GetIValvariaAssayByName(AssaySelectedItem).uuid))
+                if (args.AssayIDLst.Contains(_AssaySelectedUUID))
                 {
                     CurrentAssayChangedType = VALVARIAAssayChangedType.REGDATACHANGED;
                     if (plotctrl.IsLoaded && this.IsDirty)
@@ -126,7 +126,7 @@ namespace BelneLia.TorroRex.PlotScreen
                             }
                             break;
                         case VALVARIAAssayChangedType.REGDATACHANGED:
-                            InitPlotGraph();
+                            CurrentAssayChangedType = args.ChangedType;
                             this.IsDirty = true;
                             break;
 

@@ -467,9 +467,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 this.IsDirty = true;
 
-                // When no assay is selected GetIValvariaAssayByName gives null, and reading uuid here
-                // would throw.
-                if (args.AssayIDLst.Contains(GetIValvariaAssayByName(this.AssaySelectedItem).uuid))
+                if (args.AssayIDLst.Contains(this._AssaySelectedUUID))
                 {
                     this.CurrentAssayChangedType = VALVARIAAssayChangedType.MCChanged;
                     if (this.plotctrl.IsLoaded && this.IsDirty)
@@ -528,7 +526,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
                             break;
                         case VALVARIAAssayChangedType.MCChanged:
-                            this.InitPlotGraph();
+                            this.CurrentAssayChangedType = args.ChangedType;
                        
                             this.IsDirty = true;
                             break;
