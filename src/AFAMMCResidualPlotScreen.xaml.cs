@@ -49,7 +49,13 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 return MCPNA_UIDataHelper.UnitList.First();
             }
-            return dataValue;
+
+            int index = MCPNA_UIDataHelper.UnitListWrapper.FindIndex(w => w.DisplayName == dataValue);
+            if (index < 0)
+            {
+                return dataValue;
+            }
+            return MCPNA_UIDataHelper.UnitList[index];
         }
     }
 
