@@ -15,8 +15,11 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             if (x.LowerTemperature == null || x.LowerTemperature.VType == ValvariaValueType.UNSET)
             {
-                // When both lower bounds are unset this still returns -1, so the order is not
-                // symmetric.
+                // When both lower bounds are unset the cuts are treated as equal.
+                if (y.LowerTemperature == null || y.LowerTemperature.VType == ValvariaValueType.UNSET)
+                {
+                    return 0;
+                }
                 return -1;
             }
             if (y.LowerTemperature == null || y.LowerTemperature.VType == ValvariaValueType.UNSET)
@@ -29,6 +32,11 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 if (x.UpperTemperature == null || x.UpperTemperature.VType == ValvariaValueType.UNSET)
                 {
+                    // When both upper bounds are unset the cuts are treated as equal.
+                    if (y.UpperTemperature == null || y.UpperTemperature.VType == ValvariaValueType.UNSET)
+                    {
+                        return 0;
+                    }
                     return 1;
                 }
                 if (y.UpperTemperature == null || y.UpperTemperature.VType == ValvariaValueType.UNSET)

@@ -60,6 +60,8 @@ namespace PlotScreen.Tests
             Assert.Equal(1, compare.Compare(C("x", V(300), null), C("y", V(300), V(400))));
             Assert.Equal(-1, compare.Compare(C("x", V(300), V(400)), C("y", V(300), unset)));
             Assert.Equal(0, compare.Compare(C("x", V(300), V(400)), C("y", V(300 + 1e-9), V(400))));
+            Assert.Equal(0, compare.Compare(C("x", null, V(400)), C("y", unset, V(500))));
+            Assert.Equal(0, compare.Compare(C("x", V(300), null), C("y", V(300), unset)));
         }
     }
 }
