@@ -294,7 +294,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 ratio = _sliderMax;
             }
-            this.OnZoomChanged(Zoom, ratio);
+            Zoom = ratio;
         }
 
         protected override bool CanExecuteZoomInCommand()
@@ -311,7 +311,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 ratio = _sliderMin;
             }
-            this.OnZoomChanged(Zoom, ratio); 
+            Zoom = ratio;
         }
 
         protected override bool CanExecuteZoomOutCommand()

@@ -115,10 +115,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
         }
 
-        // A screen's zoom commands end here, so the new value is kept as the screen's zoom.
         protected virtual void OnZoomChanged(double oldValue, double newValue)
         {
-            zoom = newValue;
         }
 
         protected virtual void ExecuteZoomInCommand()
