@@ -59,8 +59,8 @@ namespace BelneLia.TorroRex.PlotScreen
         }
 
         /// <summary>
-        /// Expects a method code, not a localized name; only exact codes TBP, D86, D2887 or D1160
-        /// pass through.
+        /// Accepts a method code or its localized name; exact codes TBP, D86, D2887 or D1160
+        /// pass through and localized names map back to their codes.
         /// </summary>
         public object ConvertBack(object value, Type targetType,
             object parameter, CultureInfo culture)
@@ -83,10 +83,17 @@ namespace BelneLia.TorroRex.PlotScreen
                     case "D1160":
                         rtnVal = "D1160";
                         break;
-                    // Anything else, including null or a localized name that differs from its
-                    // code, is stored as TBP.
+                    // A localized name maps to its code; anything else, including null,
+                    // is stored as TBP.
                     default:
-                        rtnVal = DefCvtBackRes;
+                        if (originalData == VALVARIAPlotResource.DistillationTypeList_D86)
+                            rtnVal = "D86";
+                        else if (originalData == VALVARIAPlotResource.DistillationTypeList_D2887)
+                            rtnVal = "D2887";
+                        else if (originalData == VALVARIAPlotResource.DistillationTypeList_D1160)
+                            rtnVal = "D1160";
+                        else
+                            rtnVal = DefCvtBackRes;
                         break;
                 }
 
