@@ -63,7 +63,7 @@ namespace BelneLia.TorroRex.PlotScreen
         private void SetDefaultFont()
         {
             PTAF.FontFamilty = AnnotationTextEditorText.FontFamily.Source;
-            PTAF.FontSize = AnnotationTextEditorText.FontSize;
+            PTAF.FontSize = AnnotationTextEditorText.FontSize * 72 / 96;
         }
 
         private void fontDialog_Apply(object sender, EventArgs e)
