@@ -669,15 +669,15 @@ namespace BelneLia.TorroRex.PlotScreen {
         }
 
         /// <summary>
-        /// Reapplies the default colours after a legend command. The loop runs over every selected
-        /// assay, so the last assay in SelectedAssays sets the final colour of each series.
+        /// Reapplies the default colours after a legend command. Each series takes the colour of
+        /// the selected assay that its tag records.
         /// </summary>
         protected override void LegendCommandExecutedCallBack() {
             foreach (IDataSeries dataSeries in plotgraph.DataSeriesCollection) {
                 var tag = dataSeries.Tag as SeriesTagObject;
                 if (tag != null) {
                     var colorparm = tag.colorparam;
-                    foreach (var assay in SelectedAssays) {
+                    foreach (var assay in SelectedAssays.Where(a => a.uuid == colorparm.uuid)) {
                         if (object.Equals(colorparm.dst, DataSeriesType.clac)) {
                             // Multiplies by pointSizeScaleDown to undo the division in
                             // DefaultLineSettings, so the bubble size does not change.
