@@ -75,14 +75,14 @@ namespace BelneLia.TorroRex.PlotScreen {
             LegendPosition = BelneLia.Visualisation.Controls.Plot.GraphElementPosition.FloatingInsidePlotArea;
         }
         /// <summary>
-        /// Rebuilds SelectedAssays from the current case in the given id order. First throws if an
-        /// id is not in the case.
+        /// Rebuilds SelectedAssays from the current case in the given id order. An id that is not in
+        /// the case is skipped.
         /// </summary>
         public void InitGraph(List<Guid> AssayUuidList, List<BelneLia.TorroRex.UI.Infrastructure.PlotProperty> Proplist) {
             IValvariaCase theCase = Container.Resolve<IValvariaDocument>().GetCurrentCase();
             SelectedAssays.Clear();
             foreach (Guid id in AssayUuidList) {
-                IValvariaAssay assay = theCase.Assays.First(a => a.uuid == id);
+                IValvariaAssay assay = theCase.Assays.FirstOrDefault(a => a.uuid == id);
                 if (assay != null && assay.uuid == id) {
                     SelectedAssays.Add(assay);
                 }

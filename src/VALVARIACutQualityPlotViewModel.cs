@@ -490,9 +490,8 @@ namespace BelneLia.TorroRex.PlotScreen
                 //be too many assays in the case.
                 foreach (Guid id in AssayUuidList)
                 {
-                    // First throws when an id is not in the case. The catch below then stops the
-                    // whole initialization.
-                    var assay = currentcase.Assays.First(a => a.uuid == id);
+                    // An id missing from the case gives null and is skipped.
+                    var assay = currentcase.Assays.FirstOrDefault(a => a.uuid == id);
                     if (assay != null && assay.uuid == id)
                     {
                         this.SelectedAssays.Add(assay);

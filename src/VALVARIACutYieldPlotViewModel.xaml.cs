@@ -495,9 +495,8 @@ namespace BelneLia.TorroRex.PlotScreen
 
                 foreach (Guid id in AssayUuidList)
                 {
-                    // First throws when an id is missing from the case, so a stale saved id ends
-                    // initialisation through the catch below.
-                    IValvariaAssay assay = currentcase.Assays.First(a => a.uuid == id);
+                    // An id missing from the case gives null and is skipped.
+                    IValvariaAssay assay = currentcase.Assays.FirstOrDefault(a => a.uuid == id);
                     if (assay != null && assay.uuid == id)
                     {
                         SelectedAssays.Add(assay);
@@ -688,9 +687,9 @@ namespace BelneLia.TorroRex.PlotScreen
                         // label.
                         pds.AddPoint(aCut.Name + " " + assay.Name, 0);
                         // The bar view plots the height between the two matched points, for
-                        // example |30 - 60| = 30. This needs at least two matches for every assay;
-                        // fewer matches raise an index error on assayValue.
-                        pds.AddPoint(aCut.Name + " " + assay.Name, Math.Abs(assayValue[0] - assayValue[1]), assay.Name, false);
+                        // example |30 - 60| = 30. With fewer than two matches the bar height is
+                        // zero.
+                        pds.AddPoint(aCut.Name + " " + assay.Name, assayValue.Count >= 2 ? Math.Abs(assayValue[0] - assayValue[1]) : 0, assay.Name, false);
                         mainAxis.LabelValues.Add(aCut.Name + " " + assay.Name);
                     }
 
@@ -703,7 +702,7 @@ namespace BelneLia.TorroRex.PlotScreen
 
             xaxis.Scaling = PlotAxisScaling.Logarithmic;
 
-            yaxis.Scaling = PlotAxisScaling.Logarithmic;
+            yaxis.Scaling = PlotAxisScaling.Linear;
             
             // Set Y axis Title
             SetYAxisTitle();
