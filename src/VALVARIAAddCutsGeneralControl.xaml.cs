@@ -489,22 +489,14 @@ namespace BelneLia.TorroRex.PlotScreen
                 return;
             }
 
-            // The selection is copied first, because removing rows while enumerating SelectedRows
-            // would change that collection during the loop.
-            List<DataRow> Rows = new List<DataRow>();
-            foreach (DataRow row in MainGrid.SelectedRows)
-            {
-                Rows.Add(row);
-            }
-            foreach (DataRow row in Rows)
-            {
-                if (MainGrid.DataSource.Rows.Contains(row))
-                {
-                    MainGrid.DataSource.Rows.Remove(row);
-                }
-            }
-
+            // A blank row is added through the view model, so the grid data source follows its
+            // records.
+            (ViewModel as VALVARIAAddCutsVM).AddBlankRow();
             (ViewModel as VALVARIAAddCutsVM).ValidateTable();
+
+            var cacheLayout = MainGrid.SaveLayoutSettings(true);
+            MainGrid.RefreshData();
+            MainGrid.LoadLayoutSettings(cacheLayout);
             MainGrid.UpdateLayout();
         }
 

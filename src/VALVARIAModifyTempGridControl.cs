@@ -441,23 +441,14 @@ namespace BelneLia.TorroRex.PlotScreen
                 return;
             }
 
-            // The selection is copied first so that removing rows does not change the collection
-            // being looped over. Contains skips rows that are already gone.
-            List<DataRow> toRemove = new List<DataRow>();
-            foreach (DataRow row in this.MainGrid.SelectedRows)
-            {
-                toRemove.Add(row);
-            }
-            foreach (DataRow row in toRemove)
-            {
-                // Rows are removed straight from the grid's data source rather than through the
-                // view model. ValidateTable then runs on what remains.
-                if (this.MainGrid.DataSource.Rows.Contains(row))
-                {
-                    this.MainGrid.DataSource.Rows.Remove(row);
-                }
-            }
+            // A blank row is added through the view model, so the grid data source follows its
+            // records. ValidateTable then runs on the updated table.
+            vm.AddBlankRow();
             vm.ValidateTable();
+
+            var layoutSettings = MainGrid.SaveLayoutSettings(true);
+            MainGrid.RefreshData();
+            MainGrid.LoadLayoutSettings(layoutSettings);
             MainGrid.UpdateLayout();
         }
 
