@@ -643,10 +643,9 @@ namespace BelneLia.TorroRex.PlotScreen
         private IValvariaProperty getPropertyInstanceByName(string propertyString)
         {
             String allStr = VALVARIAPlotResource.Text_SelectPropertyDlg_All;
-            // The All key is skipped so the name resolves to a real group. First throws
-            // InvalidOperationException when no other key lists the name, so an unknown name
-            // throws here instead of returning null.
-            var groupName = this.PropertyFilterDictionary.First(
+            // The All key is skipped so the name resolves to a real group. When no other key
+            // lists the name, the key is null and an unknown name returns null.
+            var groupName = this.PropertyFilterDictionary.FirstOrDefault(
                                 p => p.Value.Contains(propertyString) && p.Key != allStr).Key;
             return FindPropertyFromGroupByName(groupName, propertyString);
         }

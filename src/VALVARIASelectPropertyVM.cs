@@ -292,9 +292,8 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 return;
             }
-            // This throws InvalidOperationException, rather than returning null, when no non-"All"
-            // list holds the name. The null check below only covers a name that is in the filter
-            // but has no match in the master group list.
+            // Null when no non-"All" list holds the name, or when the master group list has no
+            // match for it.
             var propInstance = getPropertyInstanceByName(prop.Property);
             if (propInstance == null)
             {
@@ -844,13 +843,13 @@ namespace BelneLia.TorroRex.PlotScreen
 
         /// <summary>
         /// Uses the first non-"All" group in dictionary order whose list holds the name. If two
-        /// groups share a name, the earlier key wins. First() throws InvalidOperationException when
-        /// no such group exists.
+        /// groups share a name, the earlier key wins. When no such group exists the key is null, no
+        /// group matches it and null is returned.
         /// </summary>
         private IValvariaProperty getPropertyInstanceByName(string propertyString)
         {
             var allStr = BelneLia.TorroRex.Localization.VALVARIAPlotResource.Text_SelectPropertyDlg_All;
-            var groupName = PropertyFilterDictionary.First(p => { return p.Value.Contains(propertyString) && p.Key != allStr; }).Key;
+            var groupName = PropertyFilterDictionary.FirstOrDefault(p => { return p.Value.Contains(propertyString) && p.Key != allStr; }).Key;
             IValvariaProperty propInstance = FindPropertyFromGroupByName(groupName, propertyString);
             return propInstance;
         }
