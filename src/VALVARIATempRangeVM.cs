@@ -359,10 +359,10 @@ namespace BelneLia.TorroRex.PlotScreen
             double result;
             foreach (VALVARIADataRecord tmpR in RawData.DataRecords)
             {
-                // A cell holding "IBP" or "FBP" fails this parse, so OK is disabled for marker
-                // values.
+                // A cell holding "IBP" (min) or "FBP" (max) is accepted as a marker value.
                 if (string.IsNullOrEmpty(tmpR.DataColumns[0].ToString()) || string.IsNullOrEmpty(tmpR.DataColumns[1].ToString()) ||
-                !Double.TryParse(tmpR.DataColumns[1].ToString(), out result) || !Double.TryParse(tmpR.DataColumns[0].ToString(), out result))
+                (!Double.TryParse(tmpR.DataColumns[1].ToString(), out result) && !tmpR.DataColumns[1].ToString().ToLowerInvariant().Equals("fbp")) ||
+                (!Double.TryParse(tmpR.DataColumns[0].ToString(), out result) && !tmpR.DataColumns[0].ToString().ToLowerInvariant().Equals("ibp")))
                 {
                     EnableOK = false;
                     return;
