@@ -845,13 +845,13 @@ namespace BelneLia.TorroRex.PlotScreen
                     Point pn = new Point();
                     Point pno = new Point();
                     pno.X = oldlist[i - 1].X;
-                    pn.X = ((Point)oldlist[i - 1]).X;
+                    pn.X = oldlist[i - 1].X;
                     // Each later pair starts at the running total of the previous pair. The Y
                     // values therefore stack into a cumulative curve: yields 10, 20, 30 read in
                     // reverse become (x,0)-(x,30), (x,30)-(x,50), (x,50)-(x,60).
                     pno.Y = reverselist.Last().Y;
 
-                    pn.Y = pno.Y + ((Point)oldlist[i]).Y;
+                    pn.Y = pno.Y + oldlist[i].Y;
                     reverselist.Add(pno);
                     reverselist.Add(pn);
                 }
