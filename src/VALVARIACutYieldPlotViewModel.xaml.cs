@@ -412,7 +412,7 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             foreach (IValvariaProperty property in CurrentPropertyGroupObject.Properties)
             {
-                if ((string)property.Name == propName)
+                if (property.Name == propName)
                 {
                     return property;
                 }
@@ -1192,7 +1192,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 // culture.
                 DefinedCut.LowerTemperature = UpdateTheDecimalSymbol(DefinedCut.LowerTemperature.ToString());
                 LTemperature = double.Parse(DefinedCut.LowerTemperature.ToString());
-                double tempValue = fromTemperatrueUnitValue.ConvertToSI((double)LTemperature);
+                double tempValue = fromTemperatrueUnitValue.ConvertToSI(LTemperature);
                 LTemperature = currentTemperatureUnitValue.ConvertSIToThis(tempValue);
             }
 
@@ -1200,7 +1200,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 DefinedCut.UpperTemperature = UpdateTheDecimalSymbol(DefinedCut.UpperTemperature.ToString());
                 UTemperature = double.Parse(DefinedCut.UpperTemperature.ToString());
-                double tempValue = fromTemperatrueUnitValue.ConvertToSI((double)UTemperature);
+                double tempValue = fromTemperatrueUnitValue.ConvertToSI(UTemperature);
                 UTemperature = currentTemperatureUnitValue.ConvertSIToThis(tempValue);
             }
 
@@ -1244,7 +1244,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 {
                     cut.LowerTemperature = UpdateTheDecimalSymbol(cut.LowerTemperature.ToString());
                     LTemperature = double.Parse(cut.LowerTemperature.ToString());
-                    double tempValue = fromTemperatrueUnitValue.ConvertToSI((double)LTemperature);
+                    double tempValue = fromTemperatrueUnitValue.ConvertToSI(LTemperature);
                     LTemperature = currentTemperatureUnitValue.ConvertSIToThis(tempValue);
                 }
 
@@ -1252,7 +1252,7 @@ namespace BelneLia.TorroRex.PlotScreen
                 {
                     cut.UpperTemperature = UpdateTheDecimalSymbol(cut.UpperTemperature.ToString());
                     UTemperature = double.Parse(cut.UpperTemperature.ToString());
-                    double tempValue = fromTemperatrueUnitValue.ConvertToSI((double)UTemperature);
+                    double tempValue = fromTemperatrueUnitValue.ConvertToSI(UTemperature);
                     UTemperature = currentTemperatureUnitValue.ConvertSIToThis(tempValue);
                 }
 
