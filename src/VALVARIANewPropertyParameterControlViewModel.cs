@@ -435,7 +435,8 @@ namespace BelneLia.TorroRex.PlotScreen
 
             // Compared as literal strings. Only these two groups offer estimation methods; every
             // other group clears the method list.
-            if ("Distillation".Equals(GetGroupNameByProperty(this.PropItem)) || "Index".Equals(GetGroupNameByProperty(this.PropItem)))
+            string groupName = GetGroupNameByProperty(this.PropItem);
+            if ("Distillation".Equals(groupName) || "Index".Equals(groupName))
             {
                 this.MethodList = getMethodsByProperty(this.PropItem);
                 this.MethodItem = getDefaultMethodByProperty(this.PropItem);
@@ -458,7 +459,8 @@ namespace BelneLia.TorroRex.PlotScreen
             this.ParaValue = getDefaultParaValueByProperty(this.PropItem);
             this.ParaType = getValvariaValueTypeByProperty(this.PropItem);
 
-            if ("Distillation".Equals(GetGroupNameByProperty(this.PropItem)) || "Index".Equals(GetGroupNameByProperty(this.PropItem)))
+            groupName = GetGroupNameByProperty(this.PropItem);
+            if ("Distillation".Equals(groupName) || "Index".Equals(groupName))
             {
                 this.MethodList = getMethodsByProperty(this.PropItem);
                 this.MethodItem = getDefaultMethodByProperty(this.PropItem);

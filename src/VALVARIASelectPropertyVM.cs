@@ -228,7 +228,8 @@ namespace BelneLia.TorroRex.PlotScreen
             // The Distillation and Index groups are the only ones whose properties offer
             // estimation methods. For every other group the method list and selection are cleared
             // to null.
-            if ("Distillation".Equals(GetGroupNameByProperty(PropItem_Y1)) || "Index".Equals(GetGroupNameByProperty(PropItem_Y1)))
+            string groupName = GetGroupNameByProperty(PropItem_Y1);
+            if ("Distillation".Equals(groupName) || "Index".Equals(groupName))
             {
                 MethodList_Y1 = getMethodsByProperty(PropItem_Y1);
                 MethodItem_Y1 = getDefaultMethodByProperty(PropItem_Y1);
@@ -250,7 +251,8 @@ namespace BelneLia.TorroRex.PlotScreen
             ParaUnitItem_Y2 = getDefaultParaUnitByProperty(PropItem_Y2);
             ParaValue_Y2 = getDefaultParaValueByProperty(PropItem_Y2);
             ParaType_Y2 = getValvariaValueTypeByProperty(PropItem_Y2);
-            if ("Distillation".Equals(GetGroupNameByProperty(PropItem_Y2)) || "Index".Equals(GetGroupNameByProperty(PropItem_Y2)))
+            groupName = GetGroupNameByProperty(PropItem_Y2);
+            if ("Distillation".Equals(groupName) || "Index".Equals(groupName))
             {
                 MethodList_Y2 = getMethodsByProperty(PropItem_Y2);
                 MethodItem_Y2 = getDefaultMethodByProperty(PropItem_Y2);               
