@@ -391,9 +391,8 @@ namespace BelneLia.TorroRex.PlotScreen
 
         /// <summary>
         /// Fills a cut description from a plot cut. "ibp" and "fbp", in any case, map to the
-        /// predefined IBP/FBP values in C. Numeric bounds are read in the cut's own unit and
-        /// widened by 20 on each side: a 150-250 C cut becomes 130-270 C. Text that does not parse
-        /// falls back to IBP or FBP.
+        /// predefined IBP/FBP values in C. Numeric bounds are read in the cut's own unit, as
+        /// given. Text that does not parse falls back to IBP or FBP.
         /// </summary>
         protected void ConfigureCutDescription(IValvariaCutDescription tmpcut, PlotCut cut)
         {
@@ -411,7 +410,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 Double val = VALVARIAPreDefineValue.IBP;
                 if (Double.TryParse(cut.LowerTemperature, out val))
-                    tmpcut.LowerTemperature.SetValueInUnits((val - 20), unitUser);
+                    tmpcut.LowerTemperature.SetValueInUnits(val, unitUser);
                 else
                     tmpcut.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, unitSI);
             }
@@ -423,7 +422,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 Double val = VALVARIAPreDefineValue.FBP;
                 if (Double.TryParse(cut.UpperTemperature, out val))
-                    tmpcut.UpperTemperature.SetValueInUnits((val + 20), unitUser);
+                    tmpcut.UpperTemperature.SetValueInUnits(val, unitUser);
                 else
                     tmpcut.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, unitSI);
             }
