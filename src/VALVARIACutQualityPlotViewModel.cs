@@ -1726,9 +1726,7 @@ namespace BelneLia.TorroRex.PlotScreen
         /// <param name="AssayList">Updated assays</param>
         private void AddOrRefreshDataSeriesForAssays(List<IValvariaAssay> AssayList)
         {
-            // SelectedAssays is iterated here, not AssayList. A one-assay update therefore
-            // rebuilds the series for every selected assay.
-            foreach (IValvariaAssay assay in SelectedAssays)
+            foreach (IValvariaAssay assay in AssayList)
             {
                 if (IsSharpSeparation)
                 {
@@ -2265,6 +2263,7 @@ namespace BelneLia.TorroRex.PlotScreen
                     var argvalue = att.Value;
                     this.SelectedTowerItem = argvalue;
                 }
+                SetSelectedTower(SelectedTowerItem);
                 // Restore only stores the parameters. The graph is drawn later, in InitPlotGraph.
                 InitGraphParameters.AssayUuidList = AssayUuidList;
                 InitGraphParameters.Proplist = Proplist;
