@@ -438,9 +438,9 @@ namespace BelneLia.TorroRex.PlotScreen
                     dataSource = AssayInputDataSeriesDict[assay][cut].DataSource as IPlotDataStore;
                     dataSource.Clear();
 
-                    // When input data is hidden, the input series is left cleared and its label is
-                    // not updated.
-                    if (IsAssayInputDataVisible(assay) && ShowInputData)
+                    // The input series is filled whatever ShowInputData says: that setting only
+                    // hides the series (UpdateShowPlotDataseries), so ticking it again shows the points.
+                    if (IsAssayInputDataVisible(assay))
                     {
                         tableName = InputPrefixStr + cut.LowerTemperature + "_" + cut.UpperTemperature + cut.Unit;
                         foreach (DataRow dr in AssayDataSetDict[assay].Tables[tableName].Rows)
@@ -613,11 +613,10 @@ namespace BelneLia.TorroRex.PlotScreen
             // and the loop below never advances.
             double increment = (endValueTemp - startValueTemp) / 25;
 
-            // The loop starts one increment below the start temperature, so the first sample lies
-            // just outside the range and the last one lands on or near the end. Example: 30 to 60
-            // gives an increment of 1.2, so samples run 28.8, 30.0 … 60.0, about 27 property
-            // instances before floating-point drift.
-            for (double tmp = startValueTemp - increment; tmp <= endValueTemp; tmp += increment)
+            // The loop starts at the start temperature, and the last sample lands on or near the
+            // end. Example: 30 to 60 gives an increment of 1.2, so samples run 30.0, 31.2 … 60.0,
+            // about 26 property instances before floating-point drift.
+            for (double tmp = startValueTemp; tmp <= endValueTemp; tmp += increment)
             {
                 IValvariaPropertyInstance instance = recutTable.Properties.CreatePropertyInstance(Viscosity);
                 // Each instance's parameter is the temperature at which the recut evaluates the
@@ -1526,6 +1525,7 @@ namespace BelneLia.TorroRex.PlotScreen
         private void UpdateDataSeriesForAssay(IValvariaAssay assay)
         {
             List<IValvariaAssay> list = new List<IValvariaAssay>() { assay };
+            RemoveDataSeriesForAssay(assay);
             PrepareDataForAssays(list);
             AddOrRefreshDataSeriesForAssays(list);
             AddRealDataToGraphForAssays(list);
