@@ -12,8 +12,9 @@ namespace BelneLia.TorroRex.Infrastructure
         Undefined,
         NIL,
         None,
-        DoubleWithUnits,
         Real,
+        // The select-property dialog's name of a real parameter: one type, one value.
+        DoubleWithUnits = Real,
         Integer,
         Boolean,
         String,
