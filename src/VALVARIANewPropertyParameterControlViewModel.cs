@@ -570,6 +570,7 @@ namespace BelneLia.TorroRex.PlotScreen
             else
             {
                 this.MethodList = null;
+                this.MethodItem = null;
             }
         }
 
