@@ -237,8 +237,6 @@ namespace BelneLia.TorroRex.PlotScreen
                 case "bubble":
                     VALVARIABubblePlotViewModel tmpBubbleviewmodel = _container.Resolve<IValvariaViewModel>("VALVARIABubblePlotViewModel")
                                             as VALVARIABubblePlotViewModel;
-                    // The bubble type is not seeded in the numbering dictionary, so its index is
-                    // -1, and "-1" appears in its tab title and pane name.
                     this.tmpscreenindex = GetNewScreenIndexOfType(tmpBubbleviewmodel.plottype);
                     tmpBubbleviewmodel.ScreenIndex = tmpscreenindex;
                     tmpBubbleviewmodel.InitGraphParameters.AssayUuidList = tempUuidList;
@@ -376,6 +374,7 @@ namespace BelneLia.TorroRex.PlotScreen
             ScreenIndexDictionary.Add(PlotType.MCPNAPlot, new List<Int32>() { 0 });
             ScreenIndexDictionary.Add(PlotType.MCMolDistPlot, new List<Int32>() { 0 });
             ScreenIndexDictionary.Add(PlotType.MCMolDistResultPlot, new List<Int32>() { 0 });
+            ScreenIndexDictionary.Add(PlotType.BubbleFlotPlot, new List<Int32>() { 0 });
             HasInitlizedScreenIndexDictionary = true;
         }
 

@@ -86,8 +86,8 @@ namespace PlotScreen.Tests
             VALVARIAPlotManager.RemoveScreenIndexOfType(PlotType.Cutproperty, 2);
             Assert.Equal(4, next(PlotType.Cutproperty));
 
-            // The bubble plot is not numbered.
-            Assert.Equal(-1, next(PlotType.BubbleFlotPlot));
+            // The bubble plot is numbered as the others are.
+            Assert.Equal(1, next(PlotType.BubbleFlotPlot));
         }
     }
 }
