@@ -185,6 +185,7 @@ namespace BelneLia.TorroRex.PlotScreen
             {
                 (ViewModel as VALVARIAAddCutsVM).EnableOK = false;
                 (ViewModel as VALVARIAAddCutsVM).EnableDefault = false;
+                return;
             }
             else
             {
