@@ -17,6 +17,23 @@ namespace BelneLia.TorroRex.PlotScreen
         {
             InitializeComponent();
             ComboProperty.SelectionChanged += ComboProperty_SelectionChanged;
+            Loaded += VALVARIABubblePlotRibbon_Loaded;
+        }
+
+        /// <summary>
+        /// The picker shows the view model's class selection, so an axis edit redraws the classes
+        /// drawn. A copy is walked, since each pick sends "DrawPlot", which refills the selection.
+        /// </summary>
+        private void VALVARIABubblePlotRibbon_Loaded(object sender, RoutedEventArgs e)
+        {
+            var bubbleViewModel = ViewModel as VALVARIABubblePlotViewModel;
+            if (bubbleViewModel != null)
+            {
+                foreach (var item in new List<object>(bubbleViewModel.ClassSelectedItems))
+                {
+                    ComboProperty.SelectedItems.Add(item);
+                }
+            }
         }
 
         private void ComboProperty_SelectionChanged(object sender, SelectionChangedEventArgs e)
