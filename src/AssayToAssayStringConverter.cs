@@ -21,9 +21,7 @@ namespace BelneLia.TorroRex.PlotScreen
 			return ret;
 		}
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-			// Returns the exception object instead of throwing it, so the binding receives it as a
-			// value.
-			return new NotSupportedException();
+			throw new NotSupportedException();
 		}
 	}
 }
