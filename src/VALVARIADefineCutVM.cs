@@ -136,8 +136,10 @@ namespace BelneLia.TorroRex.PlotScreen
             }
             else
             {
-                // Edits to an unchecked row stop here, so only the checked row's IBP and FBP text
-                // is copied into its PlotCut tag before revalidation.
+                // Edits to an unchecked row stop here after revalidation, so unchecking the only
+                // checked row turns OK off, and only the checked row's IBP and FBP text is copied
+                // into its PlotCut tag.
+                this.ValidateTable();
                 return;
             }
 
@@ -407,7 +409,7 @@ namespace BelneLia.TorroRex.PlotScreen
         /// <returns>set of property group.</returns>
         public IEnumerable<IValvariaPropertyGroup> GetPropertyGroup()
         {
-            List<IValvariaPropertyGroup> groupList = this.PropertyGroups;
+            List<IValvariaPropertyGroup> groupList = new List<IValvariaPropertyGroup>(this.PropertyGroups);
             // PropFilter starts with one default(ValvariaPropertyClass) entry, so until it is
             // replaced only properties of that class match.
             foreach (IValvariaPropertyGroup propertyGroup in this.PropertyList.GroupList.Groups)
@@ -461,8 +463,9 @@ namespace BelneLia.TorroRex.PlotScreen
             BindingDataTable bindingDataTable = new BindingDataTable(this.CreateBindingFields(this._bkpCutsUnit));
             this.RawData.Clear();
 
-            // The backup object itself becomes the row tag.
-            PlotCut cutData = this._bkpDefineCut;
+            // A copy of the backup becomes the row tag, so edits to the row leave the backup
+            // intact for IsDefineCutUpdated.
+            PlotCut cutData = this._bkpDefineCut.Clone();
 
             VALVARIADataRecord dataRow = new VALVARIADataRecord();
             dataRow.Tag = cutData;
@@ -608,11 +611,13 @@ namespace BelneLia.TorroRex.PlotScreen
                         this.EnableOK = enableOk;
                         return;
                     }
+
+                    this.EnableOK = false;
                 }
                 else
                 {
-                    // Each unchecked row turns OK off, but a checked row that fails leaves
-                    // EnableOK as it was. An empty table leaves it untouched.
+                    // Each unchecked row turns OK off, and so does a checked row that fails. An
+                    // empty table leaves it untouched.
                     this.EnableOK = false;
                 }
             }
