@@ -240,10 +240,12 @@ namespace BelneLia.TorroRex.PlotScreen
         public DataTable BuildBindingData()
         {
             string UnitString = string.Empty;
-            // Only an empty list keeps the current CutUnit.Unit. Otherwise CreateBindingFields
-            // writes an empty string into it.
+            // An empty list keeps the current CutUnit.Unit. Otherwise the list's unit, the case
+            // unit after the constructor's conversion, becomes CutUnit.Unit.
             if (_PreviousTemperatureParaList.Count <= 0)
                 UnitString = CutUnit.Unit;
+            else
+                UnitString = _PreviousTemperatureParaList[0].Unit;
             BindingDataTable dataTable = new BindingDataTable(CreateBindingFields(UnitString));
             RawData.Clear();
 
@@ -322,6 +324,8 @@ namespace BelneLia.TorroRex.PlotScreen
             string UnitString = string.Empty;
             if (_bkpModifyTempPara.Count <= 0)
                 UnitString = CutUnit.Unit;
+            else
+                UnitString = _bkpModifyTempPara[0].Unit;
             BindingDataTable dataTable = new BindingDataTable(CreateBindingFields(UnitString));
             RawData.Clear();
 
@@ -372,6 +376,8 @@ namespace BelneLia.TorroRex.PlotScreen
                 string bkpModifyTempParaUnit = string.Empty;
                 if (_bkpModifyTempPara.Count <= 0)
                     bkpModifyTempParaUnit = CutUnit.Unit;
+                else
+                    bkpModifyTempParaUnit = _bkpModifyTempPara[0].Unit;
                 
                 if (!string.Equals(bkpModifyTempParaUnit, CutUnit.Unit))
                     return true;
