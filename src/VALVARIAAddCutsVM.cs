@@ -315,6 +315,7 @@ namespace BelneLia.TorroRex.PlotScreen
             this.CutUnit.Unit = _bkpCuts.First().Unit;
             AddBlankRow();
             table.ItemsSource = this.RawData.DataRecords;
+            ValidateTable();
             this.Table = table;
         }
 
