@@ -273,14 +273,17 @@ namespace BelneLia.TorroRex.PlotScreen
             dispatcher.BeginInvoke(new Action(() =>
             {
                 // The wait cursor is shown while the action runs, and the cursor that was there
-                // before is put back afterwards. If the action throws, the line that puts it back
-                // is never reached.
+                // before is put back afterwards, also when the action throws.
                 Cursor overrideCursor = Mouse.OverrideCursor;
                 Mouse.OverrideCursor = Cursors.Wait;
-
-                action();
-
-                Mouse.OverrideCursor = overrideCursor;
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    Mouse.OverrideCursor = overrideCursor;
+                }
 
             }), DispatcherPriority.Background, new object[] { });
         }
@@ -311,6 +314,8 @@ namespace BelneLia.TorroRex.PlotScreen
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            // A cleared selection leaves the view model's source as it is.
+            if (value == null) return Binding.DoNothing;
             // The localizer runs first so that the selected item is mapped to a known wrapper
             // before its Name is read.
             value = localizer.ConvertBack(value, targetType, parameter, culture);
@@ -334,6 +339,9 @@ namespace BelneLia.TorroRex.PlotScreen
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            // A cleared selection leaves the view model's x type as it is, instead of the
+            // localizer's carbon number fallback.
+            if (value == null) return Binding.DoNothing;
             value = localizer.ConvertBack(value, targetType, parameter, culture);
             return VALVARIAMcMolDistPlotHelper.GetXTypeString(value as ObjectWrapper);
         }
