@@ -87,8 +87,8 @@ namespace BelneLia.TorroRex.PlotScreen
                 {
                     SegmentList = ClassSegmentDict[value];
                     // The previously chosen segment is kept by name when the new class has a
-                    // segment with that name. Otherwise the first segment of the class is taken.
-                    // First() throws if the class has an empty segment list.
+                    // segment with that name. Otherwise the first segment of the class is taken;
+                    // InitGraph lists only classes that have one.
                     if (SegmentList != null && SegmentSelected != null && SegmentList.Count(s => string.Equals(s.SegmentName, SegmentSelected.SegmentName)) > 0)
                     {
                         SegmentSelected = SegmentList.FirstOrDefault(s => string.Equals(s.SegmentName, SegmentSelected.SegmentName));
@@ -231,6 +231,12 @@ namespace BelneLia.TorroRex.PlotScreen
                                 segObj.Image = AFAMMCClassNameUtility.GetSegmentImage(item.StructureName);
                                 listS.Add(segObj);
                             }
+                        }
+                        // A class with no segment to pick is not offered, so every listed class
+                        // has a first segment.
+                        if (listS.Count == 0)
+                        {
+                            continue;
                         }
                         // If ListClassWeight names the same class twice, the later entry's segment
                         // list replaces the earlier one.
