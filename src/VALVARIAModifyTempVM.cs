@@ -341,6 +341,7 @@ namespace BelneLia.TorroRex.PlotScreen
             AddBlankRow();
             dataTable.ItemsSource = RawData.DataRecords;
             _PreviousTemperatureParaList = null;
+            ValidateTable();
             Table = dataTable;
         }
 

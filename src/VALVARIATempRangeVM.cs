@@ -339,6 +339,7 @@ namespace BelneLia.TorroRex.PlotScreen
             RawData.DataRecords.Add(ar);
 
             table.ItemsSource = RawData.DataRecords;
+            RefreshEnableOK();
 
             // Table is assigned last, so the change notice comes only once the record is complete.
             Table = table;
